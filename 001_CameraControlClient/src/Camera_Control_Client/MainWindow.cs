@@ -26,7 +26,6 @@ using System.Management;
 using WindowDClick = System.Windows.Input.CursorType;
 using WMessageBox = System.Windows.MessageBox;
 using Joystick = SharpDX.DirectInput.Joystick;
-using CodeLockerLib;
 using NLog;
 using System.IO;
 using System.Runtime.Intrinsics.X86;
