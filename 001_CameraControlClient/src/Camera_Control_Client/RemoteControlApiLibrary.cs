@@ -409,39 +409,4 @@ namespace Camera_Control_Client {
             Value = value;
         }
     }
-
-    public class USBDeviceInfo
-    {
-        public string DeviceID { get; private set; }
-
-        public USBDeviceInfo(string deviceID)
-        {
-            this.DeviceID = deviceID;
-        }
-    }
-    public class VirtualInputDevice
-    {
-        public string Name { get; private set; }
-        public string JoystickGUID { get; private set; }
-        public string CampadDeviceID { get; private set; }
-
-        public VirtualInputDevice(string name, string guid, string did)
-        {
-            this.Name = name;
-            this.JoystickGUID = guid;
-            this.CampadDeviceID = did;
-        }
-    }
-
-    public class AUIPBTMRelation
-    {
-        public BoxTerminalMulti BTM { get; private set; }
-        public string AUIP { get; set; }
-
-        public AUIPBTMRelation(BoxTerminalMulti BTM, string IP)
-        {
-            this.BTM = BTM;
-            this.AUIP = IP;
-        }
-    }
 }
