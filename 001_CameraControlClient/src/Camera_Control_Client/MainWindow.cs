@@ -226,7 +226,7 @@ namespace Camera_Control_Client
 
                     using (HttpClient myClient = new HttpClient())
                     {
-                        myClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("vdn.dac.v1"));
+                        myClient.DefaultRequestHeaders.TryAddWithoutValidation("Accept", "vdn.dac.v1");
 
                         var contentResponse = await myClient.GetAsync(url);
                         var content = await contentResponse.Content.ReadAsStringAsync();
