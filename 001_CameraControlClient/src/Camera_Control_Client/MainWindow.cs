@@ -3960,7 +3960,7 @@ namespace Camera_Control_Client
                     {
                         if (deviceId.Contains("Virtual Device"))
                         {
-                            deviceId = (CameraControlClient.GetLocalIPAddress() + ";" + setting.Element("CampadDeviceID").Value + ";Joystick;" + setting.Attribute("id").Value);
+                            deviceId = (CameraControlClient.GetLocalIPAddress() + ";" + setting.Element("CampadDeviceID").Value + ";Campad;" + setting.Attribute("id").Value);
                         }
                         foreach (var button_key in setting.Element("CampadKeyAssignment").Elements())
                         {
