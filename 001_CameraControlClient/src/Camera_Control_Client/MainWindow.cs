@@ -915,7 +915,6 @@ namespace Camera_Control_Client
                                 'ZoomMovementSpeed' : '" + doc.Element("cameracontrolsettings").Element("generalSettings").Element("CameraMovementSpeed").Element("ZoomMovementSpeed").Value + @"'
                             }"
                         });
-                        break;
                     }
 
                     foreach (XElement setting in doc.Element("cameracontrolsettings").Element("inputDeviceSettings").Elements())
