@@ -583,9 +583,10 @@ namespace Camera_Control_Client
                                                 
                                                 Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { fakeXelement, "BTM" + BTM.IPAddress + "_" + BTM.Id });
 
-                                                action.Attribute("param").Value = action.Attribute("param").Value + "," + port.Value;
+                                                XElement actionWithOutPort = new XElement(action);
+                                                actionWithOutPort.Attribute("param").Value = action.Attribute("param").Value + "," + port.Value;
                                                 
-                                                Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { action, "BTM" + BTM.IPAddress + "_" + BTM.Id });
+                                                Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { actionWithOutPort, "BTM" + BTM.IPAddress + "_" + BTM.Id });
                                             }
                                         }
                                         break;
@@ -635,9 +636,10 @@ namespace Camera_Control_Client
                                                 
                                                 Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { fakeXelement, "BTM" + BTM.IPAddress + "_" + BTM.Id });
 
-                                                action.Attribute("param").Value = action.Attribute("param").Value + "," + port.Value;
+                                                XElement actionWithOutPort = new XElement(action);
+                                                actionWithOutPort.Attribute("param").Value = action.Attribute("param").Value + "," + port.Value;
                                                 
-                                                Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { action, "BTM" + BTM.IPAddress + "_" + BTM.Id });
+                                                Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { actionWithOutPort, "BTM" + BTM.IPAddress + "_" + BTM.Id });
                                             }
                                         }
                                         break;
@@ -685,9 +687,10 @@ namespace Camera_Control_Client
 
                                                 Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { fakeXelement, "BTM" + BTM.IPAddress + "_" + BTM.Id });
 
-                                                action.Attribute("param").Value = action.Attribute("param").Value + "," + port.Value;
+                                                XElement actionWithOutPort = new XElement(action);
+                                                actionWithOutPort.Attribute("param").Value = action.Attribute("param").Value + "," + port.Value;
 
-                                                Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { action, "BTM" + BTM.IPAddress + "_" + BTM.Id });
+                                                Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { actionWithOutPort, "BTM" + BTM.IPAddress + "_" + BTM.Id });
                                             }
                                         }
                                         break;
