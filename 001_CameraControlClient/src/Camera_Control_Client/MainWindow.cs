@@ -1272,7 +1272,7 @@ namespace Camera_Control_Client
             foreach(nint item in handleDev)
             {
                 InitializeLed(item);
-                tasks.Add(Task.Run(() => StartIOWReading(item, report)));
+                tasks.Add(Task.Run(() => StartIOWReading(item, (byte[])report.Clone())));
             }
 
             return devices;
