@@ -29,7 +29,7 @@ namespace Camera_Control.Input_Devices
             this.joystick = joystick;
             this.campad = campad;
             InitializeComponent();
-            resourceManager = Resources.Resources.ResourceManager;
+            resourceManager = Camera_Control.Resources.Resources.ResourceManager;
 
             log.Info("User started to create a new input device");
         }

@@ -24,7 +24,7 @@ namespace Camera_Control.Output_Devices.KVMs
         public AddKVM()
         {
             InitializeComponent();
-            resourceManager = Resources.Resources.ResourceManager;
+            resourceManager = Camera_Control.Resources.Resources.ResourceManager;
 
             log.Info("User started to create a new KVM");
         }

@@ -37,7 +37,7 @@ namespace Camera_Control.Output_Devices.KVMs
             this.kvm = kvm;
             InitializeComponent();
             log.Info("User started to edit a kvm (ID: " + kvm.Id.ToString() + ").");
-            resourceManager = Resources.Resources.ResourceManager;
+            resourceManager = Camera_Control.Resources.Resources.ResourceManager;
 
             // Set form's values with current device's ones
             title.Content = resourceManager.GetString("StrModifyKvm") + " #" + kvm.Number.ToString();
