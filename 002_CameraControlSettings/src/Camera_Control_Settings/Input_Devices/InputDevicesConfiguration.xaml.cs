@@ -10,7 +10,6 @@ using Camera_Control.Resources;
 using Camera_Control_Common;
 using System.Management;
 using Camera_Control.Input_Devices.Joysticks;
-using Camera_Control.Classes;
 using Camera_Control.Input_Devices.Campads;
 using System.Xml.Linq;
 using System.ComponentModel;

@@ -1,5 +1,4 @@
 using Camera_Control.Enums;
-using Camera_Control.Input_Devices.Joysticks.Jostick_Buttons;
 using Camera_Control_Common;
 using Newtonsoft.Json.Linq;
 using NLog;
