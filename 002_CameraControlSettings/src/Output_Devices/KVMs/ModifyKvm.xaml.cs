@@ -186,7 +186,7 @@ namespace Camera_Control.Output_Devices.KVMs
                     {
                         foreach (XElement el in el_n.Element("CampadKeyAssignment").Elements())
                         {
-                            foreach (XElement el_el in el.Elements())
+                            foreach (XElement el_el in el.Elements().ToList())
                             {
                                 if(el_el.Value == "SELECT_KVM" && int.Parse(el_el.Attribute("param").Value) == kvm.Id)
                                 {
@@ -202,7 +202,7 @@ namespace Camera_Control.Output_Devices.KVMs
                     {
                         foreach (XElement el in el_n.Element("JoystickKeyAssignment").Elements())
                         {
-                            foreach (XElement el_el in el.Elements())
+                            foreach (XElement el_el in el.Elements().ToList())
                             {
                                 if (el_el.Value == "SELECT_KVM" && int.Parse(el_el.Attribute("param").Value) == kvm.Id)
                                 {
