@@ -113,7 +113,7 @@ namespace Camera_Control.Output_Devices.KVMs
                 {
                     log.Warn("User tried to create a kvm providing a wrong IP address.");
 
-                    MessageBox.Show(resourceManager.GetString("StrKvmWrongIPAddress"), resourceManager.GetString("StrKvmNumberEmptyTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show(resourceManager.GetString("StrKvmWrongIPAddress"), resourceManager.GetString("StrKvmWrongIPAddressTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             else
