@@ -37,7 +37,7 @@ namespace Camera_Control.Output_Devices.KVMs
             this.kvm = kvm;
             InitializeComponent();
             log.Info("User started to edit a kvm (ID: " + kvm.Id.ToString() + ").");
-            resourceManager = Resources.Resources.ResourceManager;
+            resourceManager = Camera_Control.Resources.Resources.ResourceManager;
 
             // Set form's values with current device's ones
             title.Content = resourceManager.GetString("StrModifyKvm") + " #" + kvm.Number.ToString();
@@ -119,7 +119,7 @@ namespace Camera_Control.Output_Devices.KVMs
                             {
                                 log.Warn("User tried to edit a kvm providing a wrong IP address.");
 
-                                MessageBox.Show(resourceManager.GetString("StrKvmWrongIPAddress"), resourceManager.GetString("StrKvmNumberEmptyTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+                                MessageBox.Show(resourceManager.GetString("StrKvmWrongIPAddress"), resourceManager.GetString("StrKvmWrongIPAddressTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
                             }
                         }
                         else
@@ -186,7 +186,7 @@ namespace Camera_Control.Output_Devices.KVMs
                     {
                         foreach (XElement el in el_n.Element("CampadKeyAssignment").Elements())
                         {
-                            foreach (XElement el_el in el.Elements())
+                            foreach (XElement el_el in el.Elements().ToList())
                             {
                                 if(el_el.Value == "SELECT_KVM" && int.Parse(el_el.Attribute("param").Value) == kvm.Id)
                                 {
@@ -202,7 +202,7 @@ namespace Camera_Control.Output_Devices.KVMs
                     {
                         foreach (XElement el in el_n.Element("JoystickKeyAssignment").Elements())
                         {
-                            foreach (XElement el_el in el.Elements())
+                            foreach (XElement el_el in el.Elements().ToList())
                             {
                                 if (el_el.Value == "SELECT_KVM" && int.Parse(el_el.Attribute("param").Value) == kvm.Id)
                                 {
