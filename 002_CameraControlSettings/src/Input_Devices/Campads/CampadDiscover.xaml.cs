@@ -16,6 +16,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
 using RawInputProcessor;
+using IOWarrior = Camera_Control_Client.IOWarrior;
 
 namespace Camera_Control.Input_Devices.Campads
 {
