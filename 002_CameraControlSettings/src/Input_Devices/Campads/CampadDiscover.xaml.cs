@@ -41,6 +41,88 @@ namespace Camera_Control.Input_Devices.Campads
             }
             public string DeviceID { get; private set; }
         }
+
+        public CampadDiscover(InputDevicesConfiguration idc)
+        {
+            this.idc = idc;
+            resourceManager = Camera_Control.Resources.Resources.ResourceManager;
+            token = source.Token;
+            tasks = new List<Task>();
+            handleDev = new List<nint>();
+
+            InitializeComponent();
+            log.Info("User started to search for connected campads");
+
+            this.Closing += new CancelEventHandler(StopThread);
+
+            checkExistingVirtualCampads();
+
+            // Campads connected by USB: their device IDs, as OnKeyPressed selects them
+            foreach (USBDeviceInfo device in GetUSBDevices())
+            {
+                this.connectedCampadsList.Items.Add(device.DeviceID);
+            }
+
+            // IO-Warrior campads: open them and list each as "<product id>;<type>;<serial>", as StartIOWReading selects it
+            IntPtr handle = IntPtr.Zero;
+            try
+            {
+                handle = IOWarrior.Functions.IowKitOpenDevice();
+            }
+            catch (Exception e)
+            {
+                log.Error(e);
+            }
+
+            if (handle != IntPtr.Zero)
+            {
+                uint numOfDev = IOWarrior.Functions.IowKitGetNumDevs();
+                for (uint i = 1; i <= numOfDev; ++i)
+                {
+                    handleDev.Add(IOWarrior.Functions.IowKitGetDeviceHandle(i));
+
+                    // Enable the key matrix, whose reports (25, 26) DecodeButton reads
+                    byte[] reportTry = { 0x18, 0x01, 0, 0, 0, 0, 0, 0 };
+                    IOWarrior.Functions.IowKitWrite(handleDev.Last(), 1, reportTry, 8);
+
+                    System.Text.StringBuilder path = new StringBuilder();
+                    IOWarrior.Functions.IowKitSetTimeout(handleDev.Last(), 1000);
+                    uint result = IOWarrior.Functions.IowKitGetProductId(handleDev.Last());
+                    string output = result.ToString() + ";";
+                    switch (result)
+                    {
+                        case 5376:
+                            output = output + "IO-Warrior40;";
+                            break;
+                        case 5379:
+                            output = output + "IO-Warrior56;";
+                            break;
+                        case 5377:
+                            output = output + "IO-Warrior24 (NotSupported);";
+                            break;
+                        default:
+                            output = output + "IO-WarriorUnknown (NotSupported);";
+                            break;
+                    }
+
+                    IOWarrior.Functions.IowKitGetSerialNumber(handleDev.Last(), path);
+                    output = output + path.ToString();
+
+                    this.connectedCampadsList.Items.Add(output);
+                }
+            }
+
+            // Light the keys of each IO-Warrior and read them until the window closes
+            foreach (nint currHandle in handleDev)
+            {
+                byte[] report = new byte[8];
+                InitializeLed(currHandle);
+                tasks.Add(Task.Run(() => StartIOWReading(currHandle, report), token));
+            }
+
+            log.Info("Finished listing the connected campads");
+        }
+
         private void StopThread(object sender, CancelEventArgs e)
         {
             source.Cancel();
