@@ -85,30 +85,7 @@ namespace Camera_Control.Input_Devices.Campads
                     byte[] reportTry = { 0x18, 0x01, 0, 0, 0, 0, 0, 0 };
                     IOWarrior.Functions.IowKitWrite(handleDev.Last(), 1, reportTry, 8);
 
-                    System.Text.StringBuilder path = new StringBuilder();
-                    IOWarrior.Functions.IowKitSetTimeout(handleDev.Last(), 1000);
-                    uint result = IOWarrior.Functions.IowKitGetProductId(handleDev.Last());
-                    string output = result.ToString() + ";";
-                    switch (result)
-                    {
-                        case 5376:
-                            output = output + "IO-Warrior40;";
-                            break;
-                        case 5379:
-                            output = output + "IO-Warrior56;";
-                            break;
-                        case 5377:
-                            output = output + "IO-Warrior24 (NotSupported);";
-                            break;
-                        default:
-                            output = output + "IO-WarriorUnknown (NotSupported);";
-                            break;
-                    }
-
-                    IOWarrior.Functions.IowKitGetSerialNumber(handleDev.Last(), path);
-                    output = output + path.ToString();
-
-                    this.connectedCampadsList.Items.Add(output);
+                    this.connectedCampadsList.Items.Add(GetIOWarriorDeviceId(handleDev.Last()));
                 }
             }
 
@@ -230,31 +207,9 @@ namespace Camera_Control.Input_Devices.Campads
                     if (num!=-1)
                     {
 
-                    System.Text.StringBuilder path = new StringBuilder();
-        
                     TurnOnLed(handleDev, num -1);
 
-                    IOWarrior.Functions.IowKitSetTimeout(handleDev, 1000);
-                    uint result = IOWarrior.Functions.IowKitGetProductId(handleDev);
-                    string output = result.ToString() + ";";
-                     switch (result)
-                    {
-                        case 5376:
-                            output = output + "IO-Warrior40;";
-                            break;
-                        case 5379:
-                            output = output + "IO-Warrior56;";
-                            break;
-                        case 5377:
-                            output = output + "IO-Warrior24 (NotSupported);";
-                            break;
-                        default:
-                            output = output + "IO-WarriorUnknown (NotSupported);";
-                            break;
-                    }
-
-                    IOWarrior.Functions.IowKitGetSerialNumber(handleDev, path);
-                    output = output + path.ToString();
+                    string output = GetIOWarriorDeviceId(handleDev);
 
                     string state = output;
                     var delegateToWindow = new updateListboxBackgroundCallback(selectCampadFromList);
@@ -271,6 +226,34 @@ namespace Camera_Control.Input_Devices.Campads
                 }
                 Thread.Sleep(10);
             }
+        }
+
+        private static string GetIOWarriorDeviceId(IntPtr handleDev)
+        {
+            System.Text.StringBuilder path = new StringBuilder();
+            IOWarrior.Functions.IowKitSetTimeout(handleDev, 1000);
+            uint result = IOWarrior.Functions.IowKitGetProductId(handleDev);
+            string output = result.ToString() + ";";
+             switch (result)
+            {
+                case 5376:
+                    output = output + "IO-Warrior40;";
+                    break;
+                case 5379:
+                    output = output + "IO-Warrior56;";
+                    break;
+                case 5377:
+                    output = output + "IO-Warrior24 (NotSupported);";
+                    break;
+                default:
+                    output = output + "IO-WarriorUnknown (NotSupported);";
+                    break;
+            }
+
+            IOWarrior.Functions.IowKitGetSerialNumber(handleDev, path);
+            output = output + path.ToString();
+
+            return output;
         }
 
         private static void InitializeLed(IntPtr currHandle)
