@@ -21,7 +21,7 @@ namespace Camera_Control_Common
             Number = long.Parse(roomElement.Element("RoomNumber").Value);
             Name = (string)roomElement.Element("RoomName");
             Description = (string)roomElement.Element("RoomDescription");
-            Cameras = roomElement.Element("Cameras")?.Elements().Select(c => int.Parse(c.Value)).ToList() ?? new List<int>();
+            Cameras = roomElement.Element("Cameras").Elements().Select(c => int.Parse(c.Value)).ToList();
         }
 
         public override string ToString()

@@ -33,5 +33,16 @@ namespace Camera_Control.Tests
             Assert.Equal(4000000000L, json.RootElement.GetProperty("ParentRoom").GetProperty("Number").GetInt64());
             Assert.Equal(9, json.RootElement.GetProperty("ParentRoom").GetProperty("Cameras")[1].GetInt32());
         }
+
+        [Fact]
+        public void ButtonLayoutsHoldTheDefaultAndTheSecondCameraLayoutOnceEach()
+        {
+            // JoystickKeys finds a joystick's layout with Single(j => j.Id == ButtonsLayoutId); the converter divides by Columns
+            foreach (int id in new[] { 0, 1 })
+            {
+                JoystickButtonsLayout layout = Assert.Single(JoystickButtonsLayout.GetButtonLayouts(), j => j.Id == id);
+                Assert.True(layout.Columns > 0 && layout.Rows > 0);
+            }
+        }
     }
 }
