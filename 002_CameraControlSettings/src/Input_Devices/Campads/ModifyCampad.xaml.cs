@@ -91,12 +91,11 @@ namespace Camera_Control.Input_Devices.Campads
                         }
                     }
 
-                    foreach (XElement element in settingsDocument.Element("cameracontrolsettings").Element("inputDeviceSettings").Elements())
+                    foreach (XElement element in settingsDocument.Element("cameracontrolsettings").Element("inputDeviceSettings").Elements().ToList())
                     {
                         if (int.Parse(element.Element("CampadID").Value) == campad.Id)
                         {
                             element.Remove();
-                            break;
                         }
                     }
 
