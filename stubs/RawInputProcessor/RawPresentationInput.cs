@@ -9,7 +9,6 @@ namespace RawInputProcessor
 {
     public enum RawInputCaptureMode
     {
-        Foreground,
         ForegroundAndBackground
     }
 

@@ -33,6 +33,11 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                 return this.number.ToString();
             }
         }
+
+        public override string ToString()
+        {
+            return this.ItemDesc;
+        }
     }
 
     /// <summary>

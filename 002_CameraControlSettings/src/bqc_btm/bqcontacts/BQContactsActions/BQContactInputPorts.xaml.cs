@@ -20,6 +20,11 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
         {
             get { return number.ToString(); }
         }
+
+        public override string ToString()
+        {
+            return ItemDesc;
+        }
     }
 
     /// <summary>

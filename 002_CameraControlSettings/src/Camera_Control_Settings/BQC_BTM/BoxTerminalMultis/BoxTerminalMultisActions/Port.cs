@@ -18,5 +18,10 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
         {
             get { return number.ToString() ?? ""; }
         }
+
+        public override string ToString()
+        {
+            return ItemDesc;
+        }
     }
 }

@@ -18,6 +18,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
         private int number;
         public int Number => number;
         public string ItemDesc => number.ToString();
+        public override string ToString() => ItemDesc;
     }
 
     /// <summary>
