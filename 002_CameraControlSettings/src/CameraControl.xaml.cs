@@ -110,9 +110,9 @@ namespace Camera_Control
                         );
                         doc.Save(App.settings_file_path);
                     }
-                    catch (SecurityException)
+                    catch (Exception ex) when (ex is SecurityException || ex is UnauthorizedAccessException)
                     {
-                        log.Error("The program wasn't able to access environmental variables. Try to restart it with administrator privileges.");
+                        log.Error("The program wasn't able to access environmental variables or to write the settings file. Try to restart it with administrator privileges.");
 
                         //Alert the user
                         MessageBox.Show(resourceManager.GetString("StrNotAdminPrivileges"), resourceManager.GetString("StrNotAdminPrivilegesTitle"), MessageBoxButton.OK, MessageBoxImage.Error);

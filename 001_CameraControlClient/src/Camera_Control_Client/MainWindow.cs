@@ -441,87 +441,95 @@ namespace Camera_Control_Client
                     break;
                 }
 
-                var request = System.Net.WebRequest.Create("http://" + BQContact.IPAddress + "/api/slot/0/io/di");
-                request.Method = "GET";
-                request.Headers.Add("Accept", "vdn.dac.v1");
-                request.ContentType = "application/json";
-
-                var content = new StreamReader(request.GetResponse().GetResponseStream()).ReadToEnd();
-
-                var ja = JArray.Parse(JObject.Parse(JObject.Parse(content)["io"].ToString())["di"].ToString());
-
-                foreach (JToken jo in ja.Children())
+                try
                 {
-                    var joo = (JObject)jo;
-                    switch (joo["diIndex"].ToString())
+                    var request = System.Net.WebRequest.Create("http://" + BQContact.IPAddress + "/api/slot/0/io/di");
+                    request.Method = "GET";
+                    request.Headers.Add("Accept", "vdn.dac.v1");
+                    request.ContentType = "application/json";
+
+                    var content = new StreamReader(request.GetResponse().GetResponseStream()).ReadToEnd();
+
+                    var ja = JArray.Parse(JObject.Parse(JObject.Parse(content)["io"].ToString())["di"].ToString());
+
+                    foreach (JToken jo in ja.Children())
                     {
-                        case "0":
-                            if (currentPortStatus.FirstStatus == 0 && int.Parse(joo["diStatus"].ToString()) == 1)
-                            {
-                                GetBQContactAction(BQContact, 0, "CONNECTED");
+                        var joo = (JObject)jo;
+                        switch (joo["diIndex"].ToString())
+                        {
+                            case "0":
+                                if (currentPortStatus.FirstStatus == 0 && int.Parse(joo["diStatus"].ToString()) == 1)
+                                {
+                                    GetBQContactAction(BQContact, 0, "CONNECTED");
                                     
-                            }
-                            else if (currentPortStatus.FirstStatus == 1 && int.Parse(joo["diStatus"].ToString()) == 0)
-                            {
-                                GetBQContactAction(BQContact, 0, "DISCONNECTED");
-                            }
-                            break;
-                        case "1":
-                            if (currentPortStatus.SecondStatus == 0 && int.Parse(joo["diStatus"].ToString()) == 1)
-                            {
-                                GetBQContactAction(BQContact, 1, "CONNECTED");
+                                }
+                                else if (currentPortStatus.FirstStatus == 1 && int.Parse(joo["diStatus"].ToString()) == 0)
+                                {
+                                    GetBQContactAction(BQContact, 0, "DISCONNECTED");
+                                }
+                                break;
+                            case "1":
+                                if (currentPortStatus.SecondStatus == 0 && int.Parse(joo["diStatus"].ToString()) == 1)
+                                {
+                                    GetBQContactAction(BQContact, 1, "CONNECTED");
                                     
-                            }
-                            else if (currentPortStatus.SecondStatus == 1 && int.Parse(joo["diStatus"].ToString()) == 0)
-                            {
-                                GetBQContactAction(BQContact, 1, "DISCONNECTED");
-                            }
-                            break;
-                        case "2":
-                            if (currentPortStatus.ThirdStatus == 0 && int.Parse(joo["diStatus"].ToString()) == 1)
-                            {
-                                GetBQContactAction(BQContact, 2, "CONNECTED");
+                                }
+                                else if (currentPortStatus.SecondStatus == 1 && int.Parse(joo["diStatus"].ToString()) == 0)
+                                {
+                                    GetBQContactAction(BQContact, 1, "DISCONNECTED");
+                                }
+                                break;
+                            case "2":
+                                if (currentPortStatus.ThirdStatus == 0 && int.Parse(joo["diStatus"].ToString()) == 1)
+                                {
+                                    GetBQContactAction(BQContact, 2, "CONNECTED");
                                     
-                            }
-                            else if (currentPortStatus.ThirdStatus == 1 && int.Parse(joo["diStatus"].ToString()) == 0)
-                            {
-                                GetBQContactAction(BQContact, 2, "DISCONNECTED");
-                            }
-                            break;
-                        case "3":
-                            if (currentPortStatus.FourthStatus == 0 && int.Parse(joo["diStatus"].ToString()) == 1)
-                            {
-                                GetBQContactAction(BQContact, 3, "CONNECTED");
+                                }
+                                else if (currentPortStatus.ThirdStatus == 1 && int.Parse(joo["diStatus"].ToString()) == 0)
+                                {
+                                    GetBQContactAction(BQContact, 2, "DISCONNECTED");
+                                }
+                                break;
+                            case "3":
+                                if (currentPortStatus.FourthStatus == 0 && int.Parse(joo["diStatus"].ToString()) == 1)
+                                {
+                                    GetBQContactAction(BQContact, 3, "CONNECTED");
                                     
-                            }
-                            else if (currentPortStatus.FourthStatus == 1 && int.Parse(joo["diStatus"].ToString()) == 0)
-                            {
-                                GetBQContactAction(BQContact, 3, "DISCONNECTED");
-                            }
-                            break;
-                        case "4":
-                            if (currentPortStatus.FifthStatus == 0 && int.Parse(joo["diStatus"].ToString()) == 1)
-                            {
-                                GetBQContactAction(BQContact, 4, "CONNECTED");
+                                }
+                                else if (currentPortStatus.FourthStatus == 1 && int.Parse(joo["diStatus"].ToString()) == 0)
+                                {
+                                    GetBQContactAction(BQContact, 3, "DISCONNECTED");
+                                }
+                                break;
+                            case "4":
+                                if (currentPortStatus.FifthStatus == 0 && int.Parse(joo["diStatus"].ToString()) == 1)
+                                {
+                                    GetBQContactAction(BQContact, 4, "CONNECTED");
                                     
-                            }
-                            else if (currentPortStatus.FifthStatus == 1 && int.Parse(joo["diStatus"].ToString()) == 0)
-                            {
-                                GetBQContactAction(BQContact, 4, "DISCONNECTED");
-                            }
-                            break;
-                        case "5":
-                            if (currentPortStatus.SixthStatus == 0 && int.Parse(joo["diStatus"].ToString()) == 1)
-                            {
-                                GetBQContactAction(BQContact, 5, "CONNECTED");
+                                }
+                                else if (currentPortStatus.FifthStatus == 1 && int.Parse(joo["diStatus"].ToString()) == 0)
+                                {
+                                    GetBQContactAction(BQContact, 4, "DISCONNECTED");
+                                }
+                                break;
+                            case "5":
+                                if (currentPortStatus.SixthStatus == 0 && int.Parse(joo["diStatus"].ToString()) == 1)
+                                {
+                                    GetBQContactAction(BQContact, 5, "CONNECTED");
                                     
-                            }
-                            else if (currentPortStatus.SixthStatus == 1 && int.Parse(joo["diStatus"].ToString()) == 0)
-                            {
-                                GetBQContactAction(BQContact, 5, "DISCONNECTED");
-                            }
-                            break;
+                                }
+                                else if (currentPortStatus.SixthStatus == 1 && int.Parse(joo["diStatus"].ToString()) == 0)
+                                {
+                                    GetBQContactAction(BQContact, 5, "DISCONNECTED");
+                                }
+                                break;
+                        }
                     }
+                }
+                catch (Exception e)
+                {
+                    log.Error(e);
+                    await Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactCallback(UpdateListboxLoggingBQContactItems), new object[] { BQContact });
                 }
 
                 Thread.Sleep(100);

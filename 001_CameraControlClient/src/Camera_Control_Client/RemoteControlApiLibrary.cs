@@ -172,7 +172,7 @@ namespace Camera_Control_Client{
                 if (!AsyncHandleList.TryGetValue(IowKitHandle, out var asyncHandle))
                     return IowKitRead(IowKitHandle, numPipe, buffer, length);
 
-                var bytes = new byte[0];
+                var bytes = new byte[Marshal.SizeOf(typeof(IOW_OVERLAPPED))];
                 if (GetOverlappedResult(IowKitHandle, ref bytes[0], out var length2, false) != 0)
                     IowKitRead(IowKitHandle, numPipe, buffer, length);
                 else

@@ -848,6 +848,8 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                         log.Warn("User tried to assign \"SELECT CAMERA\", \"SELECT ROOM\", \"SELECT KVM\", \"SELECT VIDEO MIXER\" or \"SELECT BQ CONTACT\" action to key n° " + buttonNumber.ToString() + " of campad (ID: " + campad.Id.ToString() + ") without selecting the camera or the room that will be selected once the key is pressed.");
 
                         MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+
+                        return null;
                     }
                 }
                 else if (SecondCommand.SelectedItem.ToString().Equals("SELECT ROOM") || SecondCommand.SelectedItem.ToString().Equals("SELECT CAMERA") || SecondCommand.SelectedItem.ToString().Equals("SELECT KVM") || SecondCommand.SelectedItem.ToString().Equals("SELECT VIDEO MIXER") || SecondCommand.SelectedItem.ToString().Equals("SELECT BQ CONTACT"))
@@ -893,6 +895,8 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                         log.Warn("User tried to assign \"SELECT CAMERA\", \"SELECT ROOM\", \"SELECT KVM\", \"SELECT VIDEO MIXER\" or \"SELECT BQ CONTACT\" action to key n° " + buttonNumber.ToString() + " of campad (ID: " + campad.Id.ToString() + ") without selecting the camera or the room that will be selected once the key is pressed.");
 
                         MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+
+                        return null;
                     }
                 }
                 else
@@ -939,6 +943,8 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                         log.Warn("User tried to assign \"SELECT CAMERA\", \"SELECT ROOM\", \"SELECT KVM\", \"SELECT VIDEO MIXER\" or \"SELECT BQ CONTACT\" action to key n° " + buttonNumber.ToString() + " of campad (ID: " + campad.Id.ToString() + ") without selecting the camera or the room that will be selected once the key is pressed.");
 
                         MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+
+                        return null;
                     }
                 }
                 else if (ThirdCommand.SelectedItem.ToString().Equals("SELECT ROOM") || ThirdCommand.SelectedItem.ToString().Equals("SELECT CAMERA") || ThirdCommand.SelectedItem.ToString().Equals("SELECT KVM") || ThirdCommand.SelectedItem.ToString().Equals("SELECT VIDEO MIXER") || ThirdCommand.SelectedItem.ToString().Equals("SELECT BQ CONTACT"))
@@ -984,6 +990,8 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                         log.Warn("User tried to assign \"SELECT CAMERA\", \"SELECT ROOM\", \"SELECT KVM\", \"SELECT VIDEO MIXER\" or \"SELECT BQ CONTACT\" action to key n° " + buttonNumber.ToString() + " of campad (ID: " + campad.Id.ToString() + ") without selecting the camera or the room that will be selected once the key is pressed.");
 
                         MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+
+                        return null;
                     }
                 }
                 else
@@ -1030,6 +1038,8 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                         log.Warn("User tried to assign \"SELECT CAMERA\", \"SELECT ROOM\", \"SELECT KVM\", \"SELECT VIDEO MIXER\" or \"SELECT BQ CONTACT\" action to key n° " + buttonNumber.ToString() + " of campad (ID: " + campad.Id.ToString() + ") without selecting the camera or the room that will be selected once the key is pressed.");
 
                         MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+
+                        return null;
                     }
                 }
                 else if (FourthCommand.SelectedItem.ToString().Equals("SELECT ROOM") || FourthCommand.SelectedItem.ToString().Equals("SELECT CAMERA") || FourthCommand.SelectedItem.ToString().Equals("SELECT KVM") || FourthCommand.SelectedItem.ToString().Equals("SELECT VIDEO MIXER") || FourthCommand.SelectedItem.ToString().Equals("SELECT BQ CONTACT"))
@@ -1075,6 +1085,8 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                         log.Warn("User tried to assign \"SELECT CAMERA\", \"SELECT ROOM\", \"SELECT KVM\", \"SELECT VIDEO MIXER\" or \"SELECT BQ CONTACT\" action to key n° " + buttonNumber.ToString() + " of campad (ID: " + campad.Id.ToString() + ") without selecting the camera or the room that will be selected once the key is pressed.");
 
                         MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+
+                        return null;
                     }
                 }
                 else

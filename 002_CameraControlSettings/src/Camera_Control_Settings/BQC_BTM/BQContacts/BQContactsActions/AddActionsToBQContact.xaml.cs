@@ -1029,6 +1029,8 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 							+ " of BQ Contact (ID: " + BQContact.Id + ") without selecting the camera or the room that will be selected once the key is pressed.");
 						
 						MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+
+						return null;
 					}
 				}
 				else if (SecondCommand.SelectedItem.ToString() != "SELECT ROOM" && SecondCommand.SelectedItem.ToString() != "SELECT CAMERA"
@@ -1056,6 +1058,8 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 						+ " of BQ Contact (ID: " + BQContact.Id + ") without selecting the camera or the room that will be selected once the key is pressed.");
 
 					MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+
+					return null;
 				}
 			}
 
@@ -1139,6 +1143,8 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 							+ " of BQ Contact (ID: " + BQContact.Id + ") without selecting the camera or the room that will be selected once the key is pressed.");
 						
 						MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+
+						return null;
 					}
 				}
 				else if (ThirdCommand.SelectedItem.ToString() != "SELECT ROOM" && ThirdCommand.SelectedItem.ToString() != "SELECT CAMERA"
@@ -1166,6 +1172,8 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 						+ " of BQ Contact (ID: " + BQContact.Id + ") without selecting the camera or the room that will be selected once the key is pressed.");
 
 					MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+
+					return null;
 				}
 			}
 
@@ -1248,6 +1256,8 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 							+ " of BQ Contact (ID: " + BQContact.Id + ") without selecting the camera or the room that will be selected once the key is pressed.");
 						
 						MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+
+						return null;
 					}
 				}
 				else if (FourthCommand.SelectedItem.ToString() != "SELECT ROOM" && FourthCommand.SelectedItem.ToString() != "SELECT CAMERA"
@@ -1275,6 +1285,8 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 						+ " of BQ Contact (ID: " + BQContact.Id + ") without selecting the camera or the room that will be selected once the key is pressed.");
 
 					MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+
+					return null;
 				}
 			}
 			return key;
@@ -1504,7 +1516,7 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 
 					SecondCommandParam.Visibility = Visibility.Visible;
 
-					if (FirstCommand.SelectedItem?.ToString() == "SELECT ROOM")
+					if (FirstCommand.SelectedItem?.ToString() == "SELECT ROOM" && FirstCommandParam.SelectedItem != null)
 					{
 						foreach (int cameraId in ((Room)FirstCommandParam.SelectedItem).Cameras)
 						{
@@ -1708,14 +1720,14 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 
 					ThirdCommandParam.Visibility = Visibility.Visible;
 
-					if (FirstCommand.SelectedItem?.ToString() == "SELECT ROOM")
+					if (FirstCommand.SelectedItem?.ToString() == "SELECT ROOM" && FirstCommandParam.SelectedItem != null)
 					{
 						foreach (int cameraId in ((Room)FirstCommandParam.SelectedItem).Cameras)
 						{
 							ThirdCommandParam.Items.Add(ReadCamerasInformation(cameraId));
 						}
 					}
-					else if (SecondCommand.SelectedItem?.ToString() == "SELECT ROOM")
+					else if (SecondCommand.SelectedItem?.ToString() == "SELECT ROOM" && SecondCommandParam.SelectedItem != null)
 					{
 						foreach (int cameraId in ((Room)SecondCommandParam.SelectedItem).Cameras)
 						{
@@ -1890,21 +1902,21 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 
 					FourthCommandParam.Visibility = Visibility.Visible;
 
-					if (FirstCommand.SelectedItem?.ToString() == "SELECT ROOM")
+					if (FirstCommand.SelectedItem?.ToString() == "SELECT ROOM" && FirstCommandParam.SelectedItem != null)
 					{
 						foreach (int cameraId in ((Room)FirstCommandParam.SelectedItem).Cameras)
 						{
 							FourthCommandParam.Items.Add(ReadCamerasInformation(cameraId));
 						}
 					}
-					else if (SecondCommand.SelectedItem?.ToString() == "SELECT ROOM")
+					else if (SecondCommand.SelectedItem?.ToString() == "SELECT ROOM" && SecondCommandParam.SelectedItem != null)
 					{
 						foreach (int cameraId in ((Room)SecondCommandParam.SelectedItem).Cameras)
 						{
 							FourthCommandParam.Items.Add(ReadCamerasInformation(cameraId));
 						}
 					}
-					else if (ThirdCommand.SelectedItem?.ToString() == "SELECT ROOM")
+					else if (ThirdCommand.SelectedItem?.ToString() == "SELECT ROOM" && ThirdCommandParam.SelectedItem != null)
 					{
 						foreach (int cameraId in ((Room)ThirdCommandParam.SelectedItem).Cameras)
 						{

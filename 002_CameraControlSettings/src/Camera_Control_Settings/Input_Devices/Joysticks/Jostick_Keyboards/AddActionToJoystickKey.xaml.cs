@@ -768,7 +768,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
         /// Add action to a key.
         /// </summary>
         /// <param name="key">XElement to which you want to add actions.</param>
-        /// <returns>The key with its actions, null if the first action is missing or incomplete.</returns>
+        /// <returns>The key with its actions, null if the first action is missing or an action is incomplete.</returns>
         private XElement AddKeyAction(XElement key)
         {
             if (key.Attribute("tag") == null)
@@ -896,6 +896,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                     {
                         log.Warn("User tried to assign \"SELECT CAMERA\", \"SELECT ROOM\", \"SELECT KVM\", \"SELECT VIDEO MIXER\" or \"SELECT BQ CONTACT\" action to key n° " + buttonNumber + " of joystick (ID: " + joystick.Id + ") without selecting the camera or the room that will be selected once the key is pressed.");
                         MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+                        return null;
                     }
                 }
                 else if (SecondCommand.SelectedItem.ToString() != "SELECT ROOM" && 
@@ -918,6 +919,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                 {
                     log.Warn("User tried to assign \"SELECT CAMERA\", \"SELECT ROOM\", \"SELECT KVM\", \"SELECT VIDEO MIXER\" or \"SELECT BQ CONTACT\" action to key n° " + buttonNumber + " of joystick (ID: " + joystick.Id + ") without selecting the camera or the room that will be selected once the key is pressed.");
                     MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+                    return null;
                 }
             }
 
@@ -967,6 +969,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                     {
                         log.Warn("User tried to assign \"SELECT CAMERA\", \"SELECT ROOM\", \"SELECT KVM\", \"SELECT VIDEO MIXER\" or \"SELECT BQ CONTACT\" action to key n° " + buttonNumber + " of joystick (ID: " + joystick.Id + ") without selecting the camera or the room that will be selected once the key is pressed.");
                         MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+                        return null;
                     }
                 }
                 else if (ThirdCommand.SelectedItem.ToString() != "SELECT ROOM" &&
@@ -989,6 +992,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                 {
                     log.Warn("User tried to assign \"SELECT CAMERA\", \"SELECT ROOM\", \"SELECT KVM\", \"SELECT VIDEO MIXER\" or \"SELECT BQ CONTACT\" action to key n° " + buttonNumber + " of joystick (ID: " + joystick.Id + ") without selecting the camera or the room that will be selected once the key is pressed.");
                     MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+                    return null;
                 }
             }
 
@@ -1038,6 +1042,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                     {
                         log.Warn("User tried to assign \"SELECT CAMERA\", \"SELECT ROOM\", \"SELECT KVM\", \"SELECT VIDEO MIXER\" or \"SELECT BQ CONTACT\" action to key n° " + buttonNumber + " of joystick (ID: " + joystick.Id + ") without selecting the camera or the room that will be selected once the key is pressed.");
                         MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+                        return null;
                     }
                 }
                 else if (FourthCommand.SelectedItem.ToString() != "SELECT ROOM" &&
@@ -1060,6 +1065,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                 {
                     log.Warn("User tried to assign \"SELECT CAMERA\", \"SELECT ROOM\", \"SELECT KVM\", \"SELECT VIDEO MIXER\" or \"SELECT BQ CONTACT\" action to key n° " + buttonNumber + " of joystick (ID: " + joystick.Id + ") without selecting the camera or the room that will be selected once the key is pressed.");
                     MessageBox.Show(resourceManager.GetString("StrAssignationRoomCameraNotSelected"), resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+                    return null;
                 }
             }
 

@@ -844,6 +844,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
 									resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"),
 									MessageBoxButton.OK,
 									MessageBoxImage.Error);
+							return null;
 						}
 					}
 					else if (SecondCommand.SelectedItem.ToString() != "SELECT ROOM" &&
@@ -874,6 +875,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
 								resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"),
 								MessageBoxButton.OK,
 								MessageBoxImage.Error);
+						return null;
 					}
 				}
             }
@@ -947,6 +949,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                                     resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"),
                                     MessageBoxButton.OK,
                                     MessageBoxImage.Error);
+                            return null;
                         }
                     }
                     else if (ThirdCommand.SelectedItem.ToString() != "SELECT ROOM" &&
@@ -977,6 +980,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                                 resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"),
                                 MessageBoxButton.OK,
                                 MessageBoxImage.Error);
+                        return null;
                     }
                 }
             }
@@ -1050,6 +1054,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                                     resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"),
                                     MessageBoxButton.OK,
                                     MessageBoxImage.Error);
+                            return null;
                         }
                     }
                     else if (FourthCommand.SelectedItem.ToString() != "SELECT ROOM" &&
@@ -1080,6 +1085,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                                 resourceManager.GetString("StrAssignationRoomCameraNotSelectedTitle"),
                                 MessageBoxButton.OK,
                                 MessageBoxImage.Error);
+                        return null;
                     }
                 }
             }
@@ -1260,7 +1266,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                     SecondCommand.Margin = new Thickness(10, 10, 220, 0);
                     SecondCommandParam.Margin = new Thickness(220, 10, 10, 0);
                     SecondCommandParam.Visibility = Visibility.Visible;
-                    if (FirstCommand.SelectedItem?.ToString() == "SELECT ROOM")
+                    if (FirstCommand.SelectedItem?.ToString() == "SELECT ROOM" && FirstCommandParam.SelectedItem != null)
                     {
                         foreach (int cameraId in ((Room)FirstCommandParam.SelectedItem).Cameras)
                         {
@@ -1419,7 +1425,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                     ThirdCommand.Margin = new Thickness(10, 10, 220, 0);
                     ThirdCommandParam.Margin = new Thickness(220, 10, 10, 0);
                     ThirdCommandParam.Visibility = Visibility.Visible;
-                    if (FirstCommand.SelectedItem?.ToString() == "SELECT ROOM")
+                    if (FirstCommand.SelectedItem?.ToString() == "SELECT ROOM" && FirstCommandParam.SelectedItem != null)
                     {
                         foreach (int cameraId in ((Room)FirstCommandParam.SelectedItem).Cameras)
                         {
@@ -1427,7 +1433,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                         }
                         return;
                     }
-                    if (SecondCommand.SelectedItem?.ToString() == "SELECT ROOM")
+                    if (SecondCommand.SelectedItem?.ToString() == "SELECT ROOM" && SecondCommandParam.SelectedItem != null)
                     {
                         foreach (int cameraId in ((Room)SecondCommandParam.SelectedItem).Cameras)
                         {
@@ -1563,7 +1569,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                     FourthCommand.Margin = new Thickness(10, 10, 220, 0);
                     FourthCommandParam.Margin = new Thickness(220, 10, 10, 0);
                     FourthCommandParam.Visibility = Visibility.Visible;
-                    if (FirstCommand.SelectedItem?.ToString() == "SELECT ROOM")
+                    if (FirstCommand.SelectedItem?.ToString() == "SELECT ROOM" && FirstCommandParam.SelectedItem != null)
                     {
                         foreach (int cameraId in ((Room)FirstCommandParam.SelectedItem).Cameras)
                         {
@@ -1571,7 +1577,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                         }
                         return;
                     }
-                    if (SecondCommand.SelectedItem?.ToString() == "SELECT ROOM")
+                    if (SecondCommand.SelectedItem?.ToString() == "SELECT ROOM" && SecondCommandParam.SelectedItem != null)
                     {
                         foreach (int cameraId in ((Room)SecondCommandParam.SelectedItem).Cameras)
                         {
@@ -1580,7 +1586,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                         return;
 
                     }
-                    if (ThirdCommand.SelectedItem?.ToString() == "SELECT ROOM")
+                    if (ThirdCommand.SelectedItem?.ToString() == "SELECT ROOM" && ThirdCommandParam.SelectedItem != null)
                     {
                         foreach (int cameraId in ((Room)ThirdCommandParam.SelectedItem).Cameras)
                         {
