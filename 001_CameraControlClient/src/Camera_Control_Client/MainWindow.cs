@@ -21,14 +21,10 @@ using Camera_Control_Client.Virtual_Input_Devices.Campads;
 using Newtonsoft.Json.Linq;
 using System.Net.Http;
 using System.ComponentModel;
-using System.Threading.Channels;
 using System.Management;
-using WindowDClick = System.Windows.Input.CursorType;
-using WMessageBox = System.Windows.MessageBox;
 using Joystick = SharpDX.DirectInput.Joystick;
 using NLog;
 using System.IO;
-using System.Runtime.Intrinsics.X86;
 using System.Windows.Threading;
 
 namespace Camera_Control_Client
@@ -147,13 +143,13 @@ namespace Camera_Control_Client
             catch (Exception ex) when (ex is System.Security.SecurityException)
             {
                 log.Error("The program wasn't able to access environmental variables. Try to restart it with administrator privileges.");
-                WMessageBox.Show("The program wasn't able to access environmental variables. Try to restart it with administrator privileges.", "Restart application with administrator privileges.", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("The program wasn't able to access environmental variables. Try to restart it with administrator privileges.", "Restart application with administrator privileges.", MessageBoxButton.OK, MessageBoxImage.Error);
                 this.Close();
             }
             catch (Exception ex)
             {
                 log.Error(ex);
-                WMessageBox.Show("The program wasn't able to start correctly.\n" + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("The program wasn't able to start correctly.\n" + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 this.Close();
             }
         }
@@ -339,15 +335,15 @@ namespace Camera_Control_Client
                 var sequence = Encoding.UTF8.GetString(sequenceBytes, 0, sequenceBytes.Length);
 
                 Array.Copy(BTMreceiveBuffer, 16, pcIPBytes, 0, 4);
-                uint unsignedramPCIP = BitConverter.ToUInt32(pcIPBytes, 0);
-                unsignedramPCIP = (uint)IPAddress.HostToNetworkOrder((int)unsignedramPCIP);
+                uint pcIP = BitConverter.ToUInt32(pcIPBytes, 0);
+                pcIP = (uint)IPAddress.HostToNetworkOrder((int)pcIP);
 
                 Array.Copy(BTMreceiveBuffer, 20, boxIPBytes, 0, 4);
-                uint unsignedramBoxIP = BitConverter.ToUInt32(boxIPBytes, 0);
-                unsignedramBoxIP = (uint)IPAddress.HostToNetworkOrder((int)unsignedramBoxIP);
+                uint boxIP = BitConverter.ToUInt32(boxIPBytes, 0);
+                boxIP = (uint)IPAddress.HostToNetworkOrder((int)boxIP);
 
-                string boxipAddress = UInt32ToIPAdd(unsignedramBoxIP);
-                string pcipAddress = UInt32ToIPAdd(unsignedramPCIP);
+                string boxipAddress = UInt32ToIPAdd(boxIP);
+                string pcipAddress = UInt32ToIPAdd(pcIP);
 
                 log.Debug($"Received Box IP address '{boxipAddress}', PC IP address '{pcipAddress}'");
 
@@ -411,15 +407,14 @@ namespace Camera_Control_Client
 
         string UInt32ToIPAdd(uint UIntIP)
         {
-            string IPAddr =
-    Convert.ToString(UIntIP & (uint)255) + "." +
-    Convert.ToString((UIntIP >> 8) & (uint)255) + "." +
-    Convert.ToString((UIntIP >> 16) & (uint)255) + "." +
-    Convert.ToString((UIntIP >> 24) & (uint)255);
-            return IPAddr;
+            return
+    Convert.ToString(UIntIP & 255) + "." +
+    Convert.ToString((UIntIP >> 8) & 255) + "." +
+    Convert.ToString((UIntIP >> 16) & 255) + "." +
+    Convert.ToString((UIntIP >> 24) & 255);
         }
 
-        private async Task UpdateBQContact(TcpClient client, BQContact BQContact)
+        private async Task UpdateBQContact(TcpClient tcpClient, BQContact BQContact)
         {
             while (!tokenSource.IsCancellationRequested)
             {   
@@ -437,7 +432,7 @@ namespace Camera_Control_Client
 
                 if (currentPortStatus == null)
                 {
-                    await Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactCallback(UpdateListboxLoggingBQContactItems), new object[] { BQContact });
+                    await Dispatcher.BeginInvoke(new UpdateListboxLoggingBQContactItemsCallback(UpdateListboxLoggingBQContactItems), new object[] { BQContact });
                     break;
                 }
 
@@ -529,7 +524,7 @@ namespace Camera_Control_Client
                 catch (Exception e)
                 {
                     log.Error(e);
-                    await Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactCallback(UpdateListboxLoggingBQContactItems), new object[] { BQContact });
+                    await Dispatcher.BeginInvoke(new UpdateListboxLoggingBQContactItemsCallback(UpdateListboxLoggingBQContactItems), new object[] { BQContact });
                 }
 
                 Thread.Sleep(100);
@@ -589,12 +584,12 @@ namespace Camera_Control_Client
                                                 fakeXelement.Value = "SELECT_KVM";
                                                 fakeXelement.Add(new XAttribute("param", port.Attribute("KVMId").Value));
                                                 
-                                                Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { fakeXelement, "BTM" + BTM.IPAddress + "_" + BTM.Id });
+                                                Dispatcher.BeginInvoke(new ExecuteActionCallback(ExecuteAction), new object[] { fakeXelement, "BTM" + BTM.IPAddress + "_" + BTM.Id });
 
                                                 XElement actionWithOutPort = new XElement(action);
                                                 actionWithOutPort.Attribute("param").Value = action.Attribute("param").Value + "," + port.Value;
                                                 
-                                                Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { actionWithOutPort, "BTM" + BTM.IPAddress + "_" + BTM.Id });
+                                                Dispatcher.BeginInvoke(new ExecuteActionCallback(ExecuteAction), new object[] { actionWithOutPort, "BTM" + BTM.IPAddress + "_" + BTM.Id });
                                             }
                                         }
                                         break;
@@ -603,12 +598,12 @@ namespace Camera_Control_Client
 
                                 if (!setToDefault)
                                 {
-                                    Dispatcher.BeginInvoke(new updateListboxLoggingItemsDefaultCallback(LogToConsole), new object[] { "WARN", "A registered Box Terminal Multi tried to switch KVM ports, but the specified Recording Machine does not exist" });
+                                    Dispatcher.BeginInvoke(new LogToConsoleCallback(LogToConsole), new object[] { "WARN", "A registered Box Terminal Multi tried to switch KVM ports, but the specified Recording Machine does not exist" });
                                 }
                             }
                             else
                             {
-                                Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { action, "BTM" + BTM.IPAddress + "_" + BTM.Id });
+                                Dispatcher.BeginInvoke(new ExecuteActionCallback(ExecuteAction), new object[] { action, "BTM" + BTM.IPAddress + "_" + BTM.Id });
                             }
                         }
 
@@ -642,12 +637,12 @@ namespace Camera_Control_Client
                                                 fakeXelement.Value = "SELECT_KVM";
                                                 fakeXelement.Add(new XAttribute("param", port.Attribute("KVMId").Value));
                                                 
-                                                Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { fakeXelement, "BTM" + BTM.IPAddress + "_" + BTM.Id });
+                                                Dispatcher.BeginInvoke(new ExecuteActionCallback(ExecuteAction), new object[] { fakeXelement, "BTM" + BTM.IPAddress + "_" + BTM.Id });
 
                                                 XElement actionWithOutPort = new XElement(action);
                                                 actionWithOutPort.Attribute("param").Value = action.Attribute("param").Value + "," + port.Value;
                                                 
-                                                Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { actionWithOutPort, "BTM" + BTM.IPAddress + "_" + BTM.Id });
+                                                Dispatcher.BeginInvoke(new ExecuteActionCallback(ExecuteAction), new object[] { actionWithOutPort, "BTM" + BTM.IPAddress + "_" + BTM.Id });
                                             }
                                         }
                                         break;
@@ -655,12 +650,12 @@ namespace Camera_Control_Client
                                 }
                                 if (!setToDefault)
                                 {
-                                    Dispatcher.BeginInvoke(new updateListboxLoggingItemsDefaultCallback(LogToConsole), new object[] { "WARN", "A registered Box Terminal Multi tried to switch KVM ports, but the specified Recording Machine does not exist" });
+                                    Dispatcher.BeginInvoke(new LogToConsoleCallback(LogToConsole), new object[] { "WARN", "A registered Box Terminal Multi tried to switch KVM ports, but the specified Recording Machine does not exist" });
                                 }
                             }
                             else
                             {
-                                Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { action, "BTM" + BTM.IPAddress + "_" + BTM.Id });
+                                Dispatcher.BeginInvoke(new ExecuteActionCallback(ExecuteAction), new object[] { action, "BTM" + BTM.IPAddress + "_" + BTM.Id });
                             }
                         }
 
@@ -693,12 +688,12 @@ namespace Camera_Control_Client
                                                 fakeXelement.Value = "SELECT_KVM";
                                                 fakeXelement.Add(new XAttribute("param", port.Attribute("KVMId").Value));
 
-                                                Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { fakeXelement, "BTM" + BTM.IPAddress + "_" + BTM.Id });
+                                                Dispatcher.BeginInvoke(new ExecuteActionCallback(ExecuteAction), new object[] { fakeXelement, "BTM" + BTM.IPAddress + "_" + BTM.Id });
 
                                                 XElement actionWithOutPort = new XElement(action);
                                                 actionWithOutPort.Attribute("param").Value = action.Attribute("param").Value + "," + port.Value;
 
-                                                Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { actionWithOutPort, "BTM" + BTM.IPAddress + "_" + BTM.Id });
+                                                Dispatcher.BeginInvoke(new ExecuteActionCallback(ExecuteAction), new object[] { actionWithOutPort, "BTM" + BTM.IPAddress + "_" + BTM.Id });
                                             }
                                         }
                                         break;
@@ -706,12 +701,12 @@ namespace Camera_Control_Client
                                 }
                                 if (!setToDefault)
                                 {
-                                    Dispatcher.BeginInvoke(new updateListboxLoggingItemsDefaultCallback(LogToConsole), new object[] { "WARN", "A registered Box Terminal Multi tried to switch KVM ports, but the specified Recording Machine does not exist" });
+                                    Dispatcher.BeginInvoke(new LogToConsoleCallback(LogToConsole), new object[] { "WARN", "A registered Box Terminal Multi tried to switch KVM ports, but the specified Recording Machine does not exist" });
                                 }
                             }
                             else
                             {
-                                Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { action, "BTM" + BTM.IPAddress + "_" + BTM.Id });
+                                Dispatcher.BeginInvoke(new ExecuteActionCallback(ExecuteAction), new object[] { action, "BTM" + BTM.IPAddress + "_" + BTM.Id });
                             }
                         }
                     }
@@ -736,21 +731,21 @@ namespace Camera_Control_Client
                             {
                                 foreach (XElement action in BQContactInputPort.Element("BQContactCONNECTEDActions").Elements())
                                 {
-                                    Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { action, "BQContact" + BQContact.IPAddress + "_" + BQContact.Id });
+                                    Dispatcher.BeginInvoke(new ExecuteActionCallback(ExecuteAction), new object[] { action, "BQContact" + BQContact.IPAddress + "_" + BQContact.Id });
                                 }
                             }
                             else if (phase == "DISCONNECTED")
                             {
                                 foreach (XElement action in BQContactInputPort.Element("BQContactTRANSITIONActions").Elements())
                                 {
-                                    Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { action, "BQContact" + BQContact.IPAddress + "_" + BQContact.Id });
+                                    Dispatcher.BeginInvoke(new ExecuteActionCallback(ExecuteAction), new object[] { action, "BQContact" + BQContact.IPAddress + "_" + BQContact.Id });
                                 }
 
                                 Thread.Sleep(int.Parse(BQContactInputPort.Element("BQContactTRANSITIONTime").Value));
 
                                 foreach (XElement action in BQContactInputPort.Element("BQContactDISCONNECTEDActions").Elements())
                                 {
-                                    Dispatcher.BeginInvoke(new updateListboxLoggingItemsBQContactExecuteActionCallback(ExecuteAction), new object[] { action, "BQContact" + BQContact.IPAddress + "_" + BQContact.Id });
+                                    Dispatcher.BeginInvoke(new ExecuteActionCallback(ExecuteAction), new object[] { action, "BQContact" + BQContact.IPAddress + "_" + BQContact.Id });
                                 }
                             }
 
@@ -850,9 +845,9 @@ namespace Camera_Control_Client
                 client.SendCameraCommand(new CameraControlRequest { Sender = "", Command = "DISCONNECT", Param = "" });
                 serviceProvider.Dispose();
             }
-            catch (Exception exceptions)
+            catch (Exception ex)
             {
-                LogToConsole("ERROR", "The client tried to disconnect from the core service but this is unavailable. The exception was: " + exceptions);
+                LogToConsole("ERROR", "The client tried to disconnect from the core service but this is unavailable. The exception was: " + ex);
             }
         }
 
@@ -992,11 +987,11 @@ namespace Camera_Control_Client
                 Camera_Control_Common.Joystick joystick = GetJoystickById(int.Parse(vid.JoystickGUID.Split(";")[3]));
 
 
-                if ((campad).KeysNumber == 24)
+                if (campad.KeysNumber == 24)
                 {
                     new VirtualControlPad24(this, vid.Name, joystick, campad).Show();
                 }
-                else if ((campad).KeysNumber == 48)
+                else if (campad.KeysNumber == 48)
                 {
                     new VirtualControlPad48(this, vid.Name, joystick, campad).Show();
                 }
@@ -1321,7 +1316,7 @@ namespace Camera_Control_Client
                         }
                         IOWarrior.Functions.IowKitGetSerialNumber(handleDev, serial);
                         fullProductID += serial;
-                        Dispatcher.BeginInvoke(new getActionBackgroundCallback(GetAction), new object[] { fullProductID, button - 1 });
+                        Dispatcher.BeginInvoke(new GetActionCallback(GetAction), new object[] { fullProductID, button - 1 });
 
                     }
 
@@ -1517,7 +1512,7 @@ namespace Camera_Control_Client
                     {
                         if (Math.Abs(data.X - prevState.X) > 1000 || Math.Abs(data.Y - prevState.Y) > 1000 || Math.Abs(data.Z - prevState.Z) > 1000)
                         {
-                            Dispatcher.BeginInvoke(new UpdateListboxLoggingItemsJoystickMovedCallback(UpdateListboxLoggingItemsJoystickMoved), new object[] { joystick, data.X, data.Y, data.Z });
+                            Dispatcher.BeginInvoke(new JoystickMovedCallback(JoystickMoved), new object[] { joystick, data.X, data.Y, data.Z });
                         }
                     }
 
@@ -1525,7 +1520,7 @@ namespace Camera_Control_Client
                     {
                         if (prevState != null && buttons[j] != prevState.Buttons[j] && buttons[j])
                         {
-                            Dispatcher.BeginInvoke(new updateListboxLoggingItemsCallback(UpdateListboxLoggingItems), new object[] { joystick, j });
+                            Dispatcher.BeginInvoke(new JoystickButtonPressedCallback(JoystickButtonPressed), new object[] { joystick, j });
                         }
                     }
 
@@ -1563,15 +1558,15 @@ namespace Camera_Control_Client
             }
         }
 
-        private delegate void updateListboxLoggingItemsCallback(Joystick joystick, int buttonnumber);
-        private void UpdateListboxLoggingItems(Joystick joystick, int buttonnumber)
+        private delegate void JoystickButtonPressedCallback(Joystick joystick, int buttonnumber);
+        private void JoystickButtonPressed(Joystick joystick, int buttonnumber)
         {
             GetJoystickAction(joystick.Information.InstanceGuid.ToString(), buttonnumber);
         }
 
 
-        private delegate void UpdateListboxLoggingItemsJoystickMovedCallback(Joystick joystick, int x, int y, int z);
-        private void UpdateListboxLoggingItemsJoystickMoved(Joystick joystick, int x, int y, int z)
+        private delegate void JoystickMovedCallback(Joystick joystick, int x, int y, int z);
+        private void JoystickMoved(Joystick joystick, int x, int y, int z)
         {
             try
             {
@@ -1598,10 +1593,10 @@ namespace Camera_Control_Client
         }
 
 
-        private delegate void getActionBackgroundCallback(string deviceId, int button);
-        private delegate void updateListboxLoggingItemsBQContactCallback(BQContact BQContact);
+        private delegate void GetActionCallback(string deviceId, int button);
+        private delegate void UpdateListboxLoggingBQContactItemsCallback(BQContact BQContact);
 
-        private delegate void updateListboxLoggingItemsBQContactExecuteActionCallback(XElement action, string deviceId);
+        private delegate void ExecuteActionCallback(XElement action, string deviceId);
 
         private void ExecuteAction(XElement action, string deviceId)
         {
@@ -3295,12 +3290,12 @@ namespace Camera_Control_Client
                 else if (action.Value.Contains("BRDCST_GO_POS_"))
                 {
 
-                    var replyReply = client.SendCameraCommand(new CameraControlRequest { Sender = deviceId, Command = "BRDCSTGOTOPOS", Param = "" });
-                    if (replyReply.StatusCode == 200)
+                    var reply = client.SendCameraCommand(new CameraControlRequest { Sender = deviceId, Command = "BRDCSTGOTOPOS", Param = "" });
+                    if (reply.StatusCode == 200)
                     {
 
                         var param = "[";
-                        var result = JObject.Parse(replyReply.Message);
+                        var result = JObject.Parse(reply.Message);
 
                         foreach (var room in doc.Element("cameracontrolsettings").Element("roomSettings").Elements())
                         {
@@ -3338,7 +3333,7 @@ namespace Camera_Control_Client
                     }
                     else
                     {
-                        LogToConsole("ERROR", replyReply.Message);
+                        LogToConsole("ERROR", reply.Message);
                     }
                 }
 
@@ -3543,9 +3538,8 @@ namespace Camera_Control_Client
                 {
 
                     int cameraNumber;
-                    string Substring = action.Value;
                     int lastUnderscore = action.Value.LastIndexOf('_') + 1;
-                    if (int.TryParse(Substring.Substring(lastUnderscore, Substring.Length - lastUnderscore), out cameraNumber))
+                    if (int.TryParse(action.Value.Substring(lastUnderscore, action.Value.Length - lastUnderscore), out cameraNumber))
                     {
 
                         --cameraNumber;
@@ -3708,7 +3702,7 @@ namespace Camera_Control_Client
             throw new System.Exception("There are no rooms containing the provided camera ID");
         }
 
-        private delegate void updateListboxLoggingItemsDefaultCallback(string level, string message);
+        private delegate void LogToConsoleCallback(string level, string message);
 
         private void LogToConsole(string level, string message)
         {

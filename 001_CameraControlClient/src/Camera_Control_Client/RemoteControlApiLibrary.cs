@@ -178,8 +178,7 @@ namespace Camera_Control_Client{
                 else
                     length2 = 0;
 
-                if (IowKitHandle != null)
-                    AsyncHandleList.Remove(IowKitHandle);
+                AsyncHandleList.Remove(IowKitHandle);
 
                 return length2;
             }
