@@ -1208,7 +1208,7 @@ namespace Camera_Control_Client
             List<String> devices = new List<String>();
 
             nint handle = nint.Zero;
-            byte[] report = new byte[8];
+            byte[] report = new byte[IowKitTypes.IOW_REPORT_SIZE];
             uint numOfDev;
 
             try
@@ -1237,10 +1237,10 @@ namespace Camera_Control_Client
                     /*  to write or read to the device, the device handle must be specified first
                     */
                     handleDev.Add(IOWarrior.Functions.IowKitGetDeviceHandle(i));
-                    byte[] reportTry = Enumerable.Repeat((byte)0, 8).ToArray();
+                    byte[] reportTry = Enumerable.Repeat((byte)0, IowKitTypes.IOW_REPORT_SIZE).ToArray();
                     reportTry[0] = 0x18;
                     reportTry[1] = 0x01;
-                    IOWarrior.Functions.IowKitWrite(handleDev.Last(), 1, reportTry, 8);
+                    IOWarrior.Functions.IowKitWrite(handleDev.Last(), (uint)IowKitCs.Enums.IOW_PIPE.SPECIAL_MODE, reportTry, IowKitTypes.IOW_REPORT_SIZE);
 
                     // modify timeout to specify other delay
                     IOWarrior.Functions.IowKitSetTimeout(handleDev.Last(), 1000);
@@ -1266,7 +1266,7 @@ namespace Camera_Control_Client
                     devices.Add(capString);
                 }
             }
-            report = Enumerable.Repeat((byte)0, 8).ToArray();
+            report = Enumerable.Repeat((byte)0, IowKitTypes.IOW_REPORT_SIZE).ToArray();
             /*
              * write one bulk packet
              */
@@ -1288,7 +1288,7 @@ namespace Camera_Control_Client
                 // read non blocking till something is there or timeout has occurred
 
 
-                if (IOWarrior.Functions.IowKitReadNonBlocking(handleDev, 1, report, 8) != 0)
+                if (IOWarrior.Functions.IowKitReadNonBlocking(handleDev, (uint)IowKitCs.Enums.IOW_PIPE.SPECIAL_MODE, report, IowKitTypes.IOW_REPORT_SIZE) != 0)
                 {
                     int button = DecodeButton(report);
                     if (button != -1)
@@ -1337,7 +1337,7 @@ namespace Camera_Control_Client
 
         private static void InitializeLed(nint currHandle)
         {
-            byte[] report = new byte[8];
+            byte[] report = new byte[IowKitTypes.IOW_REPORT_SIZE];
 
             report[0] = 0x01;
             report[1] = 0x01;
@@ -1348,7 +1348,7 @@ namespace Camera_Control_Client
             report[6] = 0x00;
             report[7] = 0x00;
 
-            if (IOWarrior.Functions.IowKitWrite(currHandle, 1, report, 8) == 0)
+            if (IOWarrior.Functions.IowKitWrite(currHandle, (uint)IowKitCs.Enums.IOW_PIPE.SPECIAL_MODE, report, IowKitTypes.IOW_REPORT_SIZE) == 0)
             {
                 var lastError = IOWarrior.Functions.GetLastError();
                 if (lastError != 0)
@@ -1363,7 +1363,7 @@ namespace Camera_Control_Client
             report[3] = 0x06;
             report[4] = 0x00;
             report[5] = 0x00;
-            IOWarrior.Functions.IowKitWrite(currHandle, 1, report, 8);
+            IOWarrior.Functions.IowKitWrite(currHandle, (uint)IowKitCs.Enums.IOW_PIPE.SPECIAL_MODE, report, IowKitTypes.IOW_REPORT_SIZE);
 
             report[0] = 0x02;
             report[1] = 0xC4;
@@ -1371,13 +1371,13 @@ namespace Camera_Control_Client
             report[3] = 0x06;
             report[4] = 0x00;
             report[5] = 0x00;
-            IOWarrior.Functions.IowKitWrite(currHandle, 1, report, 8);
+            IOWarrior.Functions.IowKitWrite(currHandle, (uint)IowKitCs.Enums.IOW_PIPE.SPECIAL_MODE, report, IowKitTypes.IOW_REPORT_SIZE);
         }
 
         private static void TurnOnLed(nint currHandle, int button)
         {
 
-            byte[] report = new byte[8];
+            byte[] report = new byte[IowKitTypes.IOW_REPORT_SIZE];
 
             report[0] = 0x02;
             report[1] = 0xC4;
@@ -1385,7 +1385,7 @@ namespace Camera_Control_Client
             report[3] = 0x02;
             report[4] = 0x00;
             report[5] = 0x00;
-            IOWarrior.Functions.IowKitWrite(currHandle, 1, report, 8);
+            IOWarrior.Functions.IowKitWrite(currHandle, (uint)IowKitCs.Enums.IOW_PIPE.SPECIAL_MODE, report, IowKitTypes.IOW_REPORT_SIZE);
 
             report[0] = 0x02;
             report[1] = 0xC4;
@@ -1393,7 +1393,7 @@ namespace Camera_Control_Client
             report[3] = 0x02;
             report[4] = 0x00;
             report[5] = 0x00;
-            IOWarrior.Functions.IowKitWrite(currHandle, 1, report, 8);
+            IOWarrior.Functions.IowKitWrite(currHandle, (uint)IowKitCs.Enums.IOW_PIPE.SPECIAL_MODE, report, IowKitTypes.IOW_REPORT_SIZE);
 
 
             report[0] = 0x02;
@@ -1402,7 +1402,7 @@ namespace Camera_Control_Client
             report[3] = 0x02;
             report[4] = ledCommandFromIndex[button, 1];
             report[5] = ledCommandFromIndex[button, 2];
-            IOWarrior.Functions.IowKitWrite(currHandle, 1, report, 8);
+            IOWarrior.Functions.IowKitWrite(currHandle, (uint)IowKitCs.Enums.IOW_PIPE.SPECIAL_MODE, report, IowKitTypes.IOW_REPORT_SIZE);
 
             report[0] = 0x02;
             report[1] = 0xC4;
@@ -1410,7 +1410,7 @@ namespace Camera_Control_Client
             report[3] = 0x06;
             report[4] = 0x00;
             report[5] = 0x00;
-            IOWarrior.Functions.IowKitWrite(currHandle, 1, report, 8);
+            IOWarrior.Functions.IowKitWrite(currHandle, (uint)IowKitCs.Enums.IOW_PIPE.SPECIAL_MODE, report, IowKitTypes.IOW_REPORT_SIZE);
 
             report[0] = 0x02;
             report[1] = 0xC4;
@@ -1418,7 +1418,7 @@ namespace Camera_Control_Client
             report[3] = 0x06;
             report[4] = 0x00;
             report[5] = 0x00;
-            IOWarrior.Functions.IowKitWrite(currHandle, 1, report, 8);
+            IOWarrior.Functions.IowKitWrite(currHandle, (uint)IowKitCs.Enums.IOW_PIPE.SPECIAL_MODE, report, IowKitTypes.IOW_REPORT_SIZE);
             Thread.Sleep(200);
 
             report[0] = 0x02;
@@ -1427,7 +1427,7 @@ namespace Camera_Control_Client
             report[3] = 0x06;
             report[4] = ledCommandFromIndex[button, 1];
             report[5] = ledCommandFromIndex[button, 2];
-            IOWarrior.Functions.IowKitWrite(currHandle, 1, report, 8);
+            IOWarrior.Functions.IowKitWrite(currHandle, (uint)IowKitCs.Enums.IOW_PIPE.SPECIAL_MODE, report, IowKitTypes.IOW_REPORT_SIZE);
 
         }
         private static int DecodeButton(byte[] bytes)
@@ -1484,7 +1484,7 @@ namespace Camera_Control_Client
 
             foreach (nint currHandle in handleDev)
             {
-                IOWarrior.Functions.IowKitCancelIo(currHandle, 1);
+                IOWarrior.Functions.IowKitCancelIo(currHandle, (uint)IowKitCs.Enums.IOW_PIPE.SPECIAL_MODE);
                 // close connection to device
                 IOWarrior.Functions.IowKitCloseDevice(currHandle);
             }
