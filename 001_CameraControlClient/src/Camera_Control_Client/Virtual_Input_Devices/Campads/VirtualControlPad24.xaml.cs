@@ -428,9 +428,9 @@ namespace Camera_Control_Client.Virtual_Input_Devices.Campads
                 XDocument doc = XDocument.Load(App.settings_file_path);
                 Camera camera = null;
 
-                foreach (XElement element in doc.Element("cameracontrolsettings")!.Element("cameraSettings")!.Elements())
+                foreach (XElement element in doc.Element("cameracontrolsettings").Element("cameraSettings").Elements())
                 {
-                    if (Int32.Parse(element.Attribute("id")!.Value) == cameraId)
+                    if (Int32.Parse(element.Attribute("id").Value) == cameraId)
                     {
                         camera = new Camera(element);
 
@@ -439,7 +439,7 @@ namespace Camera_Control_Client.Virtual_Input_Devices.Campads
                 }
 
                 log.Info("Finished reading information for a camera (ID: " + cameraId + ").");
-                return camera!;
+                return camera;
             }
             else
             {
@@ -456,9 +456,9 @@ namespace Camera_Control_Client.Virtual_Input_Devices.Campads
                 XDocument doc = XDocument.Load(App.settings_file_path);
                 Room room = null;
 
-                foreach (XElement element in doc.Element("cameracontrolsettings")!.Element("roomSettings")!.Elements())
+                foreach (XElement element in doc.Element("cameracontrolsettings").Element("roomSettings").Elements())
                 {
-                    if (Int32.Parse(element.Attribute("id")!.Value) == roomId)
+                    if (Int32.Parse(element.Attribute("id").Value) == roomId)
                     {
                         room = new Room(element);
 
@@ -467,7 +467,7 @@ namespace Camera_Control_Client.Virtual_Input_Devices.Campads
                 }
 
                 log.Info("Finished reading information for a camera (ID: " + roomId + ").");
-                return room!;
+                return room;
             }
             else
             {

@@ -53,8 +53,7 @@ namespace Camera_Control_Client.Virtual_Input_Devices.Campads
                 Camera_Control_Common.Kvm kvm = null;
                 foreach (XElement element in doc.Element("cameracontrolsettings").Element("kvmSettings").Elements())
                 {
-                    int currentKvmId = int.Parse(element.Attribute("id").Value);
-                    if (currentKvmId == kvmId)
+                    if (int.Parse(element.Attribute("id").Value) == kvmId)
                     {
                         kvm = new Camera_Control_Common.Kvm(
                             id: int.Parse(element.Attribute("id").Value),
@@ -89,8 +88,7 @@ namespace Camera_Control_Client.Virtual_Input_Devices.Campads
                 Camera_Control_Common.VideoMixer videoMixer = null;
                 foreach (XElement element in doc.Element("cameracontrolsettings").Element("videoMixerSettings").Elements())
                 {
-                    int currentVideoMixerId = int.Parse(element.Attribute("id").Value);
-                    if (currentVideoMixerId == videoMixerId)
+                    if (int.Parse(element.Attribute("id").Value) == videoMixerId)
                     {
                         videoMixer = new Camera_Control_Common.VideoMixer(
                             id: int.Parse(element.Attribute("id").Value),
@@ -131,14 +129,11 @@ namespace Camera_Control_Client.Virtual_Input_Devices.Campads
 
                 foreach (XElement jsElement in doc.Element("cameracontrolsettings").Element("joystickSettings").Elements())
                 {
-                    int currentJoystickId = int.Parse(jsElement.Attribute("id").Value);
-
-                    if (currentJoystickId == this.joystick.Id)
+                    if (int.Parse(jsElement.Attribute("id").Value) == this.joystick.Id)
                     {
                         foreach (XElement jsKeyElement in jsElement.Element("JoystickKeyAssignment").Elements())
                         {
-                            int jsKeyNumber = int.Parse(jsKeyElement.Attribute("number").Value);
-                            switch (jsKeyNumber)
+                            switch (int.Parse(jsKeyElement.Attribute("number").Value))
                             {
                                 case 0:
                                     this.ChangeButtonContent(this.ButtonJoystick_0, jsKeyElement);
@@ -232,14 +227,11 @@ namespace Camera_Control_Client.Virtual_Input_Devices.Campads
 
                 foreach (XElement campadElement in doc.Element("cameracontrolsettings").Element("campadSettings").Elements())
                 {
-                    int currentCampadId = int.Parse(campadElement.Attribute("id").Value);
-
-                    if (currentCampadId == this.campad.Id)
+                    if (int.Parse(campadElement.Attribute("id").Value) == this.campad.Id)
                     {
                         foreach (XElement campadKeyElement in campadElement.Element("CampadKeyAssignment").Elements())
                         {
-                            int campadKeyNumber = int.Parse(campadKeyElement.Attribute("number").Value);
-                            switch (campadKeyNumber) 
+                            switch (int.Parse(campadKeyElement.Attribute("number").Value))
                             {
                                 case 0:
                                     this.ChangeButtonContent(this.Button_0, campadKeyElement);
@@ -511,8 +503,7 @@ namespace Camera_Control_Client.Virtual_Input_Devices.Campads
                 Camera_Control_Common.BQContact bqContact = null;
                 foreach (XElement element in doc.Element("cameracontrolsettings").Element("BQContactSettings").Elements())
                 {
-                    int currentBQContactId = int.Parse(element.Attribute("id").Value);
-                    if (currentBQContactId == BQContactId)
+                    if (int.Parse(element.Attribute("id").Value) == BQContactId)
                     {
                         bqContact = new Camera_Control_Common.BQContact(
                             id: int.Parse(element.Attribute("id").Value),
@@ -546,8 +537,7 @@ namespace Camera_Control_Client.Virtual_Input_Devices.Campads
                 Camera_Control_Common.Camera camera = null;
                 foreach (XElement element in doc.Element("cameracontrolsettings").Element("cameraSettings").Elements())
                 {
-                    int currentCameraId = int.Parse(element.Attribute("id").Value);
-                    if (currentCameraId == cameraId)
+                    if (int.Parse(element.Attribute("id").Value) == cameraId)
                     {
                         camera = new Camera_Control_Common.Camera(element);
                         break;
@@ -575,8 +565,7 @@ namespace Camera_Control_Client.Virtual_Input_Devices.Campads
                 Camera_Control_Common.Room room = null;
                 foreach (XElement element in doc.Element("cameracontrolsettings").Element("roomSettings").Elements())
                 {
-                    int curentRoomId = int.Parse(element.Attribute("id").Value);
-                    if (curentRoomId == roomId)
+                    if (int.Parse(element.Attribute("id").Value) == roomId)
                     {
                         room = new Camera_Control_Common.Room(element);
                         break;
