@@ -4,19 +4,19 @@ using NLog;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Data;
 using System.IO;
 using System.Linq;
 using System.Management;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
 using RawInputProcessor;
 using IOWarrior = Camera_Control_Client.IOWarrior;
+using IowKitTypes = Camera_Control_Client.IowKitTypes;
+using Camera_Control_Client.IowKitCs.Enums;
 
 namespace Camera_Control.Input_Devices.Campads
 {
@@ -83,7 +83,7 @@ namespace Camera_Control.Input_Devices.Campads
 
                     // Enable the key matrix, whose reports (25, 26) DecodeButton reads
                     byte[] reportTry = { 0x18, 0x01, 0, 0, 0, 0, 0, 0 };
-                    IOWarrior.Functions.IowKitWrite(handleDev.Last(), 1, reportTry, 8);
+                    IOWarrior.Functions.IowKitWrite(handleDev.Last(), (uint)IOW_PIPE.SPECIAL_MODE, reportTry, IowKitTypes.IOW_REPORT_SIZE);
 
                     this.connectedCampadsList.Items.Add(GetIOWarriorDeviceId(handleDev.Last()));
                 }
@@ -92,7 +92,7 @@ namespace Camera_Control.Input_Devices.Campads
             // Light the keys of each IO-Warrior and read them until the window closes
             foreach (nint currHandle in handleDev)
             {
-                byte[] report = new byte[8];
+                byte[] report = new byte[IowKitTypes.IOW_REPORT_SIZE];
                 InitializeLed(currHandle);
                 tasks.Add(Task.Run(() => StartIOWReading(currHandle, report), token));
             }
@@ -104,10 +104,10 @@ namespace Camera_Control.Input_Devices.Campads
         {
             source.Cancel();
 
-            foreach (var intPtr in handleDev)
+            foreach (var currHandle in handleDev)
             {     
-                IOWarrior.Functions.IowKitCancelIo(intPtr, 1);
-                IOWarrior.Functions.IowKitCloseDevice(intPtr);
+                IOWarrior.Functions.IowKitCancelIo(currHandle, (uint)IOW_PIPE.SPECIAL_MODE);
+                IOWarrior.Functions.IowKitCloseDevice(currHandle);
             }
         }
 
@@ -168,7 +168,7 @@ namespace Camera_Control.Input_Devices.Campads
 
         private void selectCampadFromList(string DeviceID)
         {
-            int index = (int)this.connectedCampadsList.Items.IndexOf(DeviceID);
+            int index = this.connectedCampadsList.Items.IndexOf(DeviceID);
             this.connectedCampadsList.SelectedIndex = index;
             log.Info("User pressed campad (Device ID: " + index +") and this value was selected from the list of connected campads");
             this.connectedCampadsList.ScrollIntoView(this.connectedCampadsList.SelectedItem);
@@ -196,12 +196,12 @@ namespace Camera_Control.Input_Devices.Campads
             { 2,21 }, { 11,22 }, { 16,23 }, { 25,24 }
         };
 
-        delegate void updateListboxBackgroundCallback(string state);
+        delegate void SelectCampadCallback(string state);
         void StartIOWReading(IntPtr handleDev, Byte[] report)
         {
-            while (!(source.IsCancellationRequested))
+            while (!source.IsCancellationRequested)
             {
-                if (IOWarrior.Functions.IowKitReadNonBlocking(handleDev, 1, report, 8)!=0)
+                if (IOWarrior.Functions.IowKitReadNonBlocking(handleDev, (uint)IOW_PIPE.SPECIAL_MODE, report, IowKitTypes.IOW_REPORT_SIZE)!=0)
                 {
                     int num = DecodeButton(report);
                     if (num!=-1)
@@ -209,11 +209,7 @@ namespace Camera_Control.Input_Devices.Campads
 
                     TurnOnLed(handleDev, num -1);
 
-                    string output = GetIOWarriorDeviceId(handleDev);
-
-                    string state = output;
-                    var delegateToWindow = new updateListboxBackgroundCallback(selectCampadFromList);
-                    base.Dispatcher.BeginInvoke(delegateToWindow, new Object[] { state });
+                    base.Dispatcher.BeginInvoke(new SelectCampadCallback(selectCampadFromList), new Object[] { GetIOWarriorDeviceId(handleDev) });
                     }
                 }
                 else
@@ -230,36 +226,36 @@ namespace Camera_Control.Input_Devices.Campads
 
         private static string GetIOWarriorDeviceId(IntPtr handleDev)
         {
-            System.Text.StringBuilder path = new StringBuilder();
+            System.Text.StringBuilder serialNumber = new StringBuilder();
             IOWarrior.Functions.IowKitSetTimeout(handleDev, 1000);
-            uint result = IOWarrior.Functions.IowKitGetProductId(handleDev);
-            string output = result.ToString() + ";";
-             switch (result)
+            uint productId = IOWarrior.Functions.IowKitGetProductId(handleDev);
+            string deviceId = productId.ToString() + ";";
+             switch (productId)
             {
-                case 5376:
-                    output = output + "IO-Warrior40;";
+                case (uint)IOW_DEVICE.IOW40:
+                    deviceId = deviceId + "IO-Warrior40;";
                     break;
-                case 5379:
-                    output = output + "IO-Warrior56;";
+                case (uint)IOW_DEVICE.IOW56:
+                    deviceId = deviceId + "IO-Warrior56;";
                     break;
-                case 5377:
-                    output = output + "IO-Warrior24 (NotSupported);";
+                case (uint)IOW_DEVICE.IOW24_:
+                    deviceId = deviceId + "IO-Warrior24 (NotSupported);";
                     break;
                 default:
-                    output = output + "IO-WarriorUnknown (NotSupported);";
+                    deviceId = deviceId + "IO-WarriorUnknown (NotSupported);";
                     break;
             }
 
-            IOWarrior.Functions.IowKitGetSerialNumber(handleDev, path);
-            output = output + path.ToString();
+            IOWarrior.Functions.IowKitGetSerialNumber(handleDev, serialNumber);
+            deviceId = deviceId + serialNumber.ToString();
 
-            return output;
+            return deviceId;
         }
 
         private static void InitializeLed(IntPtr currHandle)
         {
             byte[] bytes = { 1, 1, 0, 0, 0, 0, 0, 0 };
-            if (IOWarrior.Functions.IowKitWrite(currHandle, 1, bytes, 8) == 0)
+            if (IOWarrior.Functions.IowKitWrite(currHandle, (uint)IOW_PIPE.SPECIAL_MODE, bytes, IowKitTypes.IOW_REPORT_SIZE) == 0)
             {
                 uint lastError = IOWarrior.Functions.GetLastError();
                 if (lastError != 0)
@@ -269,33 +265,33 @@ namespace Camera_Control.Input_Devices.Campads
             }
 
             byte[] bytes2 = { 2, 196, 64, 6, 0, 0, 0, 0 };
-            IOWarrior.Functions.IowKitWrite(currHandle, 1, bytes2, 8);
+            IOWarrior.Functions.IowKitWrite(currHandle, (uint)IOW_PIPE.SPECIAL_MODE, bytes2, IowKitTypes.IOW_REPORT_SIZE);
 
             byte[] bytes3 = { 2, 196, 66, 6, 0, 0, 0, 0 };
-            IOWarrior.Functions.IowKitWrite(currHandle, 1, bytes3, 8);
+            IOWarrior.Functions.IowKitWrite(currHandle, (uint)IOW_PIPE.SPECIAL_MODE, bytes3, IowKitTypes.IOW_REPORT_SIZE);
         }
         
         private static void TurnOnLed(IntPtr currHandle, int button)
         {
             byte[] bytes0= { 2, 196, 64, 2, 0, 0, 0, 0 };
-            IOWarrior.Functions.IowKitWrite(currHandle, 1, bytes0, 8);
+            IOWarrior.Functions.IowKitWrite(currHandle, (uint)IOW_PIPE.SPECIAL_MODE, bytes0, IowKitTypes.IOW_REPORT_SIZE);
 
             byte[] bytes00= { 2, 196, 66, 2, 0, 0, 0, 0 };
-            IOWarrior.Functions.IowKitWrite(currHandle, 1, bytes00, 8);
+            IOWarrior.Functions.IowKitWrite(currHandle, (uint)IOW_PIPE.SPECIAL_MODE, bytes00, IowKitTypes.IOW_REPORT_SIZE);
 
             byte[] bytes = { 2, 196, ledCommandFromIndex[button,0], 2, ledCommandFromIndex[button,1], ledCommandFromIndex[button,2], 0, 0 };
-            IOWarrior.Functions.IowKitWrite(currHandle, 1, bytes, 8);
+            IOWarrior.Functions.IowKitWrite(currHandle, (uint)IOW_PIPE.SPECIAL_MODE, bytes, IowKitTypes.IOW_REPORT_SIZE);
 
             byte[] bytes2= { 2, 196, 64, 6, 0, 0, 0, 0 };
-            IOWarrior.Functions.IowKitWrite(currHandle, 1, bytes2, 8);
+            IOWarrior.Functions.IowKitWrite(currHandle, (uint)IOW_PIPE.SPECIAL_MODE, bytes2, IowKitTypes.IOW_REPORT_SIZE);
 
             byte[] bytes3 = { 2, 196, 66, 6, 0, 0, 0, 0 };
-            IOWarrior.Functions.IowKitWrite(currHandle, 1, bytes3, 8);
+            IOWarrior.Functions.IowKitWrite(currHandle, (uint)IOW_PIPE.SPECIAL_MODE, bytes3, IowKitTypes.IOW_REPORT_SIZE);
 
             Thread.Sleep(200);
 
             byte[] bytes4 = { 2, 196, ledCommandFromIndex[button,0], 6, ledCommandFromIndex[button,1], ledCommandFromIndex[button,2], 0, 0 };
-            IOWarrior.Functions.IowKitWrite(currHandle, 1, bytes4, 8);
+            IOWarrior.Functions.IowKitWrite(currHandle, (uint)IOW_PIPE.SPECIAL_MODE, bytes4, IowKitTypes.IOW_REPORT_SIZE);
         }
 
         private static int DecodeButton(byte[] bytes)
@@ -390,7 +386,7 @@ namespace Camera_Control.Input_Devices.Campads
             else
             {
                 return retVal;
-            };
+            }
         }
         
         private void ButtonAdd_Click(object sender, System.Windows.RoutedEventArgs e)
