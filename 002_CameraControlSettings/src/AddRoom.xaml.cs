@@ -71,8 +71,8 @@ namespace Camera_Control {
                 return;
             }
             if (!RoomNumber.Text.Equals("")) {
-                long asdf = 0;
-                if (!long.TryParse(RoomNumber.Text, out asdf) || long.Parse(RoomNumber.Text) <= long.MinValue || long.Parse(RoomNumber.Text) >= long.MaxValue) {
+                long number = 0;
+                if (!long.TryParse(RoomNumber.Text, out number) || long.Parse(RoomNumber.Text) <= long.MinValue || long.Parse(RoomNumber.Text) >= long.MaxValue) {
                     log.Warn("User tried to create a room providing a value to be assigned to room's number that is too big.");
                     MessageBox.Show(resourceManager.GetString("StrRoomNumberTooBig"), resourceManager.GetString("StrRoomNumberTooBigTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
                     return;

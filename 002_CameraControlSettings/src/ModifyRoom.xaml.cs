@@ -71,8 +71,8 @@ namespace Camera_Control {
                 XDocument doc = XDocument.Load(App.settings_file_path);
                 var rooms = doc.Element("cameracontrolsettings").Element("roomSettings").Elements();
 
-                foreach (var aroom in rooms) {
-                    if (int.Parse(aroom.Attribute("id").Value) == room.Id) {
+                foreach (var roomElement in rooms) {
+                    if (int.Parse(roomElement.Attribute("id").Value) == room.Id) {
                         if (!IsDigitsOnly(RoomNumber.Text)) {
                             log.Warn("User tried to edit a room providing room's number as a string not entirely made of digits.");
                             MessageBox.Show(resourceManager.GetString("StrRoomNumberNotDigits"), resourceManager.GetString("StrRoomNumberNotDigitsTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
@@ -84,20 +84,20 @@ namespace Camera_Control {
                             return;
                         }
                         if (!RoomNumber.Text.Equals("")) {
-                            long asdf = 0;
-                            if (!long.TryParse(RoomNumber.Text, out asdf) || long.Parse(RoomNumber.Text) <= long.MinValue || long.Parse(RoomNumber.Text) >= long.MaxValue) {
+                            long number = 0;
+                            if (!long.TryParse(RoomNumber.Text, out number) || long.Parse(RoomNumber.Text) <= long.MinValue || long.Parse(RoomNumber.Text) >= long.MaxValue) {
                                 log.Warn("User tried to edit a room providing a value to be assigned to room's number that is too big.");
                                 MessageBox.Show(resourceManager.GetString("StrRoomNumberTooBig"), resourceManager.GetString("StrRoomNumberTooBigTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
                                 return;
                             }
                         }
 
-                        if (!CheckIfRoomNumberAlreadyExists(int.Parse(aroom.Attribute("id").Value), long.Parse(RoomNumber.Text)))
+                        if (!CheckIfRoomNumberAlreadyExists(int.Parse(roomElement.Attribute("id").Value), long.Parse(RoomNumber.Text)))
                             return;
                         else {
-                            aroom.Element("RoomNumber").Value = RoomNumber.Text;
-                            aroom.Element("RoomName").Value = RoomName.Text;
-                            aroom.Element("RoomDescription").Value = RoomDescription.Text;
+                            roomElement.Element("RoomNumber").Value = RoomNumber.Text;
+                            roomElement.Element("RoomName").Value = RoomName.Text;
+                            roomElement.Element("RoomDescription").Value = RoomDescription.Text;
 
                             doc.Save(App.settings_file_path);
                             log.Info("User edited a room (ID: " + room.Id + ").");
@@ -125,16 +125,16 @@ namespace Camera_Control {
 
                     // For each room in the settings file, add key and value to dictionary
                     // If the current room element is the one whose id is the same as the room's to be deleted, remove that element from the settings file
-                    foreach (var aroom in rooms) {
+                    foreach (var roomElement in rooms) {
                         List<int> list = new List<int>();
-                        var cameras = aroom.Element("Cameras").Descendants();
+                        var cameras = roomElement.Element("Cameras").Descendants();
                         foreach (var camera in cameras) {
                             list.Add(int.Parse(camera.Value));
                         }
-                        int id = int.Parse(aroom.Attribute("id").Value);
+                        int id = int.Parse(roomElement.Attribute("id").Value);
                         dictionary.Add(id, list);
                         if (id == room.Id) {
-                            aroom.Remove();
+                            roomElement.Remove();
                         }
                     }
 
@@ -173,9 +173,9 @@ namespace Camera_Control {
 
                     // Check if there are cameras in the room that are the only ones to belong to that room,
                     // if that's the case, the cameras are also permanently removed from the settings file
-                    var cameraSettingsElemets = doc.Element("cameracontrolsettings").Element("cameraSettings").Elements();
+                    var cameraSettingsElements = doc.Element("cameracontrolsettings").Element("cameraSettings").Elements();
                     List<Camera> camerasToBeDeleted = new List<Camera>();
-                    foreach (var camera in cameraSettingsElemets) {
+                    foreach (var camera in cameraSettingsElements) {
                         int cId = int.Parse(camera.Attribute("id").Value);
                         if (dictionary[room.Id].Contains(cId) && !dictionary.Any(x => x.Key != room.Id && x.Value.Contains(cId))) {
                             // If the current camera's id is contained in the list of camera id of the room to be deleted, but it's not contained in the camera id list of any other room
@@ -183,8 +183,8 @@ namespace Camera_Control {
                         }
                     }
                     foreach (var camera in camerasToBeDeleted) {
-                        ModifyCamera modifiyCamera = new ModifyCamera(room, camera);
-                        modifiyCamera.DeleteCamera();
+                        ModifyCamera modifyCamera = new ModifyCamera(room, camera);
+                        modifyCamera.DeleteCamera();
                     }
 
                     this.Close();

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using System.Xml.Serialization;
-using System.Xml.Schema;
 using Camera_Control.Resources;
 using Camera_Control_Common;
 using System.Management;
@@ -34,7 +32,7 @@ namespace Camera_Control.Input_Devices
 
             log.Info("User started input devices configuration");
 
-            _ = this.resourceManager = Camera_Control.Resources.Resources.ResourceManager;
+            this.resourceManager = Camera_Control.Resources.Resources.ResourceManager;
 
             // Read joysticks from the settings file and add to the xaml list
             readJoystickInformation();
@@ -48,7 +46,6 @@ namespace Camera_Control.Input_Devices
             // Handle closing event
             Closing += delegate {
                 log.Info("User ended input devices configuration");
-                return;
             };
 
         }
@@ -66,19 +63,19 @@ namespace Camera_Control.Input_Devices
                 XDocument doc = XDocument.Load(App.settings_file_path);
 
                 // Read joysticks one by one
-                foreach (XElement camera in doc.Element("cameracontrolsettings").Element("joystickSettings").Elements())
+                foreach (XElement joystickElement in doc.Element("cameracontrolsettings").Element("joystickSettings").Elements())
                 {
-                    // Read the joystick's description
-                    int idJoystickDescription = camera.Element("JoystickButtonsLayoutId") == null ? 0 : int.Parse(camera.Element("JoystickButtonsLayoutId").Value);
+                    // Read the joystick's buttons layout
+                    int buttonsLayoutId = joystickElement.Element("JoystickButtonsLayoutId") == null ? 0 : int.Parse(joystickElement.Element("JoystickButtonsLayoutId").Value);
 
                     // Create the object and add to the list
-                    Joystick joystickModified = new Joystick(int.Parse(camera.Attribute("id").Value), // ID from the xaml list
-                            camera.Element("JoystickName").Value, // Joystick's name
-                            long.Parse(camera.Element("JoystickNumber").Value), // Joystick's number
-                            camera.Element("JoystickGUID").Value, // Joystick's GUID
-                            idJoystickDescription); // Joystick's description
-                    log.Info("Read joystick (ID: " + joystickModified.Id.ToString() + ") and added to the view");
-                    _ = joysticksList.Items.Add(joystickModified);
+                    Joystick joystick = new Joystick(int.Parse(joystickElement.Attribute("id").Value), // ID from the xaml list
+                            joystickElement.Element("JoystickName").Value, // Joystick's name
+                            long.Parse(joystickElement.Element("JoystickNumber").Value), // Joystick's number
+                            joystickElement.Element("JoystickGUID").Value, // Joystick's GUID
+                            buttonsLayoutId); // Joystick's buttons layout
+                    log.Info("Read joystick (ID: " + joystick.Id.ToString() + ") and added to the view");
+                    joysticksList.Items.Add(joystick);
                 }
 
                 log.Info("Finished reading rooms' information.");
@@ -106,15 +103,15 @@ namespace Camera_Control.Input_Devices
                 XDocument doc = XDocument.Load(App.settings_file_path);
 
                 // Read input devices one by one
-                foreach (XElement camera in doc.Element("cameracontrolsettings").Element("inputDeviceSettings").Elements())
+                foreach (XElement inputDeviceElement in doc.Element("cameracontrolsettings").Element("inputDeviceSettings").Elements())
                 {
                     // Create the object and add to the list
-                    InputDevice joystickModified = new InputDevice(int.Parse(camera.Attribute("id").Value), // ID from the xaml list
-                            camera.Element("InputDeviceName").Value, // Name
-                            int.Parse(camera.Element("JoystickID").Value), // Joystick's
-                            int.Parse(camera.Element("CampadID").Value)); // Campad's
-                    log.Info("Read input device (ID: " + joystickModified.Id.ToString() + ") and added to the view");
-                    _ = inputDevicesList.Items.Add(joystickModified);
+                    InputDevice inputDevice = new InputDevice(int.Parse(inputDeviceElement.Attribute("id").Value), // ID from the xaml list
+                            inputDeviceElement.Element("InputDeviceName").Value, // Name
+                            int.Parse(inputDeviceElement.Element("JoystickID").Value), // Joystick's
+                            int.Parse(inputDeviceElement.Element("CampadID").Value)); // Campad's
+                    log.Info("Read input device (ID: " + inputDevice.Id.ToString() + ") and added to the view");
+                    inputDevicesList.Items.Add(inputDevice);
                 }
 
                 log.Info("Finished reading rooms' information.");
@@ -142,16 +139,16 @@ namespace Camera_Control.Input_Devices
                 XDocument doc = XDocument.Load(App.settings_file_path);
 
                 // Read campads one by one
-                foreach (XElement camera in doc.Element("cameracontrolsettings").Element("campadSettings").Elements())
+                foreach (XElement campadElement in doc.Element("cameracontrolsettings").Element("campadSettings").Elements())
                 {
                     // Create the object and add to the list
-                    Campad campadModified = new Campad(int.Parse(camera.Attribute("id").Value), // ID from the xaml list
-                            camera.Element("CampadName").Value, // Campad's name
-                            long.Parse(camera.Element("CampadNumber").Value), // Campad's number
-                            camera.Element("CampadDeviceID").Value, // Campad's device ID
-                            int.Parse(camera.Element("CampadNumberOfKeys").Value)); // Number of keys
-                    log.Info("Read campad (ID: " + campadModified.Id.ToString() + ") and added to the view");
-                    _ = campadsList.Items.Add(campadModified);
+                    Campad campad = new Campad(int.Parse(campadElement.Attribute("id").Value), // ID from the xaml list
+                            campadElement.Element("CampadName").Value, // Campad's name
+                            long.Parse(campadElement.Element("CampadNumber").Value), // Campad's number
+                            campadElement.Element("CampadDeviceID").Value, // Campad's device ID
+                            int.Parse(campadElement.Element("CampadNumberOfKeys").Value)); // Number of keys
+                    log.Info("Read campad (ID: " + campad.Id.ToString() + ") and added to the view");
+                    campadsList.Items.Add(campad);
                 }
 
                 log.Info("Finished reading campads' information.");
@@ -174,7 +171,7 @@ namespace Camera_Control.Input_Devices
         private void joysticksList_MouseDoubleClick(object sender, MouseButtonEventArgs e){
             if (joysticksList.SelectedItem != null)
             {
-                ModifyJoystick modifyJoystickPage = new ModifyJoystick((Joystick)(object)joysticksList.SelectedItem);
+                ModifyJoystick modifyJoystickPage = new ModifyJoystick((Joystick)joysticksList.SelectedItem);
                 modifyJoystickPage.Closing += new System.ComponentModel.CancelEventHandler(ClosingRefresh);
                 modifyJoystickPage.ShowDialog();
             }
@@ -191,12 +188,12 @@ namespace Camera_Control.Input_Devices
                 {
                     XDocument doc = XDocument.Load(App.settings_file_path);
                     // Get the elements
-                    foreach (XElement camera in doc.Element("cameracontrolsettings").Element("inputDeviceSettings").Elements())
+                    foreach (XElement inputDeviceElement in doc.Element("cameracontrolsettings").Element("inputDeviceSettings").Elements())
                     {
                         // If this is the correct input device
-                        if (int.Parse(camera.Attribute("id").Value) == int.Parse(((Button)e.Source).CommandParameter.ToString()))
+                        if (int.Parse(inputDeviceElement.Attribute("id").Value) == int.Parse(((Button)e.Source).CommandParameter.ToString()))
                         {
-                            camera.Remove();
+                            inputDeviceElement.Remove();
                             break;
                         }
                     }
@@ -232,7 +229,7 @@ namespace Camera_Control.Input_Devices
         private void campadsList_MouseDoubleClick(object sender, MouseButtonEventArgs e){
             if (campadsList.SelectedItem != null)
             {
-                ModifyCampad modifyCampadPage = new ModifyCampad((Campad)(object)campadsList.SelectedItem);
+                ModifyCampad modifyCampadPage = new ModifyCampad((Campad)campadsList.SelectedItem);
                 modifyCampadPage.Closing += new System.ComponentModel.CancelEventHandler(ClosingRefresh);
                 modifyCampadPage.ShowDialog();
             }
@@ -255,7 +252,7 @@ namespace Camera_Control.Input_Devices
                 if (campadsList.SelectedItem != null)
                 {
                     // Open the interface to add the input device
-                    AddInputDevice addInputDevicePage = new AddInputDevice((Joystick)(object)joysticksList.SelectedItem, (Campad)(object)campadsList.SelectedItem);
+                    AddInputDevice addInputDevicePage = new AddInputDevice((Joystick)joysticksList.SelectedItem, (Campad)campadsList.SelectedItem);
                     addInputDevicePage.Closing += new CancelEventHandler(ClosingRefresh);
                     addInputDevicePage.ShowDialog();
                 }

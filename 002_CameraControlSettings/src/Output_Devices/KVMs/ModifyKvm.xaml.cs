@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Xml.Linq;
-using System.Reflection;
 using System.IO;
 using NLog;
 using System.Resources;
@@ -25,8 +24,6 @@ namespace Camera_Control.Output_Devices.KVMs
         private Kvm kvm;
 
         private ResourceManager resourceManager;
-
-        private static string settings_file_path = System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\CamControlSettings.xml";
 
         /// <summary>
         /// Instantiates a form to change a KVM.
@@ -182,15 +179,15 @@ namespace Camera_Control.Output_Devices.KVMs
 
                     // Remove references to the deleted kvm in Campads settings
 
-                    foreach (XElement el_n in document.Element("cameracontrolsettings").Element("campadSettings").Elements())
+                    foreach (XElement campadElement in document.Element("cameracontrolsettings").Element("campadSettings").Elements())
                     {
-                        foreach (XElement el in el_n.Element("CampadKeyAssignment").Elements())
+                        foreach (XElement keyElement in campadElement.Element("CampadKeyAssignment").Elements())
                         {
-                            foreach (XElement el_el in el.Elements().ToList())
+                            foreach (XElement actionElement in keyElement.Elements().ToList())
                             {
-                                if(el_el.Value == "SELECT_KVM" && int.Parse(el_el.Attribute("param").Value) == kvm.Id)
+                                if(actionElement.Value == "SELECT_KVM" && int.Parse(actionElement.Attribute("param").Value) == kvm.Id)
                                 {
-                                    el_el.Remove();
+                                    actionElement.Remove();
                                 }
                             }
                         }
@@ -198,15 +195,15 @@ namespace Camera_Control.Output_Devices.KVMs
 
                     // Remove references to the deleted kvm in Joysticks settings
 
-                    foreach (XElement el_n in document.Element("cameracontrolsettings").Element("joystickSettings").Elements())
+                    foreach (XElement joystickElement in document.Element("cameracontrolsettings").Element("joystickSettings").Elements())
                     {
-                        foreach (XElement el in el_n.Element("JoystickKeyAssignment").Elements())
+                        foreach (XElement keyElement in joystickElement.Element("JoystickKeyAssignment").Elements())
                         {
-                            foreach (XElement el_el in el.Elements().ToList())
+                            foreach (XElement actionElement in keyElement.Elements().ToList())
                             {
-                                if (el_el.Value == "SELECT_KVM" && int.Parse(el_el.Attribute("param").Value) == kvm.Id)
+                                if (actionElement.Value == "SELECT_KVM" && int.Parse(actionElement.Attribute("param").Value) == kvm.Id)
                                 {
-                                    el_el.Remove();
+                                    actionElement.Remove();
                                 }
                             }
                         }
