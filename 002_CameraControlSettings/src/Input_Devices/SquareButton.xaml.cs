@@ -1,11 +1,9 @@
 using System;
-using System.Xml.Serialization;
 using System.Windows;
 using System.Windows.Threading;
 using Camera_Control;
 using Camera_Control.Resources;
 using System.Windows.Controls;
-using System.Xml.Schema;
 using NLog;
 
 namespace Camera_Control.Input_Devices

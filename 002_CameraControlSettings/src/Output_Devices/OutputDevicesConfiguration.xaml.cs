@@ -9,7 +9,6 @@ using Camera_Control_Common;
 using System.Resources;
 using Camera_Control.Output_Devices.Video_Mixers;
 using Camera_Control.Output_Devices.KVMs;
-using System.Diagnostics.CodeAnalysis;
 
 namespace Camera_Control.Output_Devices
 {

@@ -1,13 +1,10 @@
 using Camera_Control.Enums;
 using Camera_Control_Common;
-using Microsoft.Win32;
 using NLog;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
-using System.Security.Cryptography;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;

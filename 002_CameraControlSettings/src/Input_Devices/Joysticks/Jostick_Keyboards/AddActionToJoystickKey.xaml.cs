@@ -1,6 +1,5 @@
 using Camera_Control.Enums;
 using Camera_Control_Common;
-using Newtonsoft.Json.Linq;
 using NLog;
 using System;
 using System.Collections.Generic;
