@@ -257,8 +257,8 @@ namespace Camera_Control
 
         private void CameraSwitch_Click(object sender, RoutedEventArgs e)
         {
-            CameraSwitchSetup cameraToCameraConfiguration = new CameraSwitchSetup();
-            cameraToCameraConfiguration.ShowDialog();
+            CameraSwitchSetup cameraSwitchSetup = new CameraSwitchSetup();
+            cameraSwitchSetup.ShowDialog();
         }
 
     }

@@ -33,7 +33,6 @@ namespace Camera_Control.Rooms
             resourceManager = Camera_Control.Resources.Resources.ResourceManager;
             title.Content = resourceManager.GetString("StrConfigRoom") + " #" + room.Number;
 
-            Array actionEnumValues = Enum.GetValues(typeof(Camera_Control.Enums.Actions));
             FirstCommand.Items.Clear();
             SecondCommand.Items.Clear();
             ThirdCommand.Items.Clear();
@@ -125,11 +124,11 @@ namespace Camera_Control.Rooms
                                             }
                                         }
 
-                                        foreach (int port_in in FirstCommand2.Items)
+                                        foreach (int port_out in FirstCommand2.Items)
                                         {
-                                            if (port_in == int.Parse(ele.Value))
+                                            if (port_out == int.Parse(ele.Value))
                                             {
-                                                FirstCommand2.SelectedItem = port_in;
+                                                FirstCommand2.SelectedItem = port_out;
                                                 break;
                                             }
                                         }
@@ -148,11 +147,11 @@ namespace Camera_Control.Rooms
                                             }
                                         }
 
-                                        foreach (int port_in in SecondCommand2.Items)
+                                        foreach (int port_out in SecondCommand2.Items)
                                         {
-                                            if (port_in == int.Parse(ele.Value))
+                                            if (port_out == int.Parse(ele.Value))
                                             {
-                                                SecondCommand2.SelectedItem = port_in;
+                                                SecondCommand2.SelectedItem = port_out;
                                                 break;
                                             }
                                         }
@@ -173,11 +172,11 @@ namespace Camera_Control.Rooms
                                             }
                                         }
 
-                                        foreach (int port_in in ThirdCommand2.Items)
+                                        foreach (int port_out in ThirdCommand2.Items)
                                         {
-                                            if (port_in == int.Parse(ele.Value))
+                                            if (port_out == int.Parse(ele.Value))
                                             {
-                                                ThirdCommand2.SelectedItem = port_in;
+                                                ThirdCommand2.SelectedItem = port_out;
                                                 break;
                                             }
                                         }
@@ -198,11 +197,11 @@ namespace Camera_Control.Rooms
                                             }
                                         }
 
-                                        foreach (int port_in in FourthCommand2.Items)
+                                        foreach (int port_out in FourthCommand2.Items)
                                         {
-                                            if (port_in == int.Parse(ele.Value))
+                                            if (port_out == int.Parse(ele.Value))
                                             {
-                                                FourthCommand2.SelectedItem = port_in;
+                                                FourthCommand2.SelectedItem = port_out;
                                                 break;
                                             }
                                         }

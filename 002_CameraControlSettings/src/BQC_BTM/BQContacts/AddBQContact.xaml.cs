@@ -73,7 +73,7 @@ namespace Camera_Control.BQC_BTM.BQContacts
                                 );
                         } else
                         {
-                            if (long.TryParse(BQContactNumber.Text, out long kvmNum) &&
+                            if (long.TryParse(BQContactNumber.Text, out long bqContactNumber) &&
                                 long.Parse(BQContactNumber.Text) > long.MinValue &&
                                 long.Parse(BQContactNumber.Text) < long.MaxValue)
                             {

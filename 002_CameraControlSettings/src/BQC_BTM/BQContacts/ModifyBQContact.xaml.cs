@@ -46,9 +46,9 @@ namespace Camera_Control.BQC_BTM.BQContacts
             if (System.IO.File.Exists(App.settings_file_path))
             {
                 XDocument doc = XDocument.Load(App.settings_file_path);
-                foreach (var parameter in doc.Element("cameracontrolsettings").Element("BQContactSettings").Elements())
+                foreach (var bqContactElement in doc.Element("cameracontrolsettings").Element("BQContactSettings").Elements())
                 {
-                    if (int.Parse(parameter.Attribute("id").Value) == BQContact.Id)
+                    if (int.Parse(bqContactElement.Attribute("id").Value) == BQContact.Id)
                     {
                         if (IsDigitsOnly(BQContactNumber.Text))
                         {
@@ -59,10 +59,10 @@ namespace Camera_Control.BQC_BTM.BQContacts
                                     long n = 0;
                                     if (long.TryParse(BQContactNumber.Text, out n) && long.Parse(BQContactNumber.Text) > Int64.MinValue && long.Parse(BQContactNumber.Text) < Int64.MaxValue)
                                     {
-                                        parameter.Element("BQContactNumber").Value = BQContactNumber.Text;
-                                        parameter.Element("BQContactName").Value = BQContactName.Text;
-                                        parameter.Element("BQContactDescription").Value = BQContactDescription.Text;
-                                        parameter.Element("BQContactIPAddress").Value = BQContactIPAddress.Text;
+                                        bqContactElement.Element("BQContactNumber").Value = BQContactNumber.Text;
+                                        bqContactElement.Element("BQContactName").Value = BQContactName.Text;
+                                        bqContactElement.Element("BQContactDescription").Value = BQContactDescription.Text;
+                                        bqContactElement.Element("BQContactIPAddress").Value = BQContactIPAddress.Text;
                                         doc.Save(App.settings_file_path);
                                         log.Info("User edited a BQ Contact (ID: " + BQContact.Id.ToString() + ").");
                                         Close();
@@ -124,11 +124,11 @@ namespace Camera_Control.BQC_BTM.BQContacts
                 if (System.IO.File.Exists(App.settings_file_path))
                 {
                     XDocument doc = XDocument.Load(App.settings_file_path);
-                    foreach (var parameter in doc.Element("cameracontrolsettings").Element("BQContactSettings").Elements())
+                    foreach (var bqContactElement in doc.Element("cameracontrolsettings").Element("BQContactSettings").Elements())
                     {
-                        if (int.Parse(parameter.Attribute("id").Value) == BQContact.Id)
+                        if (int.Parse(bqContactElement.Attribute("id").Value) == BQContact.Id)
                         {
-                            parameter.Remove();
+                            bqContactElement.Remove();
                             break;
                         }
                     }
@@ -136,11 +136,11 @@ namespace Camera_Control.BQC_BTM.BQContacts
                     {
                         foreach (var campadAssignment in campad.Element("CampadKeyAssignment").Elements())
                         {
-                            foreach (var option in campadAssignment.Elements().ToList())
+                            foreach (var action in campadAssignment.Elements().ToList())
                             {
-                                if (option.Value == "SELECT_BQ_CONTACT" && int.Parse(option.Attribute("param").Value) == BQContact.Id)
+                                if (action.Value == "SELECT_BQ_CONTACT" && int.Parse(action.Attribute("param").Value) == BQContact.Id)
                                 {
-                                    option.Remove();
+                                    action.Remove();
                                 }
                             }
                         }
@@ -149,11 +149,11 @@ namespace Camera_Control.BQC_BTM.BQContacts
                     {
                         foreach (var joystickAssignment in joystick.Element("JoystickKeyAssignment").Elements())
                         {
-                            foreach (var option in joystickAssignment.Elements().ToList())
+                            foreach (var action in joystickAssignment.Elements().ToList())
                             {
-                                if (option.Value == "SELECT_BQ_CONTACT" && int.Parse(option.Attribute("param").Value) == BQContact.Id)
+                                if (action.Value == "SELECT_BQ_CONTACT" && int.Parse(action.Attribute("param").Value) == BQContact.Id)
                                 {
-                                    option.Remove();
+                                    action.Remove();
                                 }
                             }
                         }

@@ -44,7 +44,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis
             IEnumerable<XElement> settings = xdoc
                 .Element("cameracontrolsettings")
                 .Element("BoxTerminalMultiSettings")
-                .Elements(); ;
+                .Elements();
             foreach (XElement setting in settings)
             {
                 idMax = int.Parse(setting.Attribute("id").Value);
@@ -52,12 +52,12 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis
 
             if (IsDigitsOnly(BTMNumber.Text))
             {
-                if(ValidateIPv4(BTMIPAddress.Text) == true)
+                if(ValidateIPv4(BTMIPAddress.Text))
                 {
                     if (BTMNumber.Text != "")
                     {
                         long res;
-                        if (Int64.TryParse(BTMNumber.Text, out res) == true && long.Parse(BTMNumber.Text) > long.MinValue && long.Parse(BTMNumber.Text) < long.MaxValue)
+                        if (Int64.TryParse(BTMNumber.Text, out res) && long.Parse(BTMNumber.Text) > long.MinValue && long.Parse(BTMNumber.Text) < long.MaxValue)
                         {
                             XElement BTM = new XElement("BoxTerminalMulti");
                             BTM.Add(new XAttribute("id", idMax + 1));

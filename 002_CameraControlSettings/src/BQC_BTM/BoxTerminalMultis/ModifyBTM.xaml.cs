@@ -56,12 +56,12 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis
                     {
                         if (IsDigitsOnly(BTMNumber.Text))
                         {
-                            if (ValidateIPv4(BTMIPAddress.Text) == true)
+                            if (ValidateIPv4(BTMIPAddress.Text))
                             {
                                 if (BTMNumber.Text != "")
                                 {
                                     long res;
-                                    if (Int64.TryParse(BTMNumber.Text, out res) == true && long.Parse(BTMNumber.Text) > long.MinValue && long.Parse(BTMNumber.Text) < long.MaxValue)
+                                    if (Int64.TryParse(BTMNumber.Text, out res) && long.Parse(BTMNumber.Text) > long.MinValue && long.Parse(BTMNumber.Text) < long.MaxValue)
                                     {
                                         setting.Element("BTMNumber").Value = BTMNumber.Text;
                                         setting.Element("BTMName").Value = BTMName.Text;

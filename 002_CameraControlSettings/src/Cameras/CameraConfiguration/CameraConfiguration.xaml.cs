@@ -9,7 +9,6 @@ using NLog;
 
 using Camera_Control;
 using Camera_Control_Common;
-using Camera_Control.Enums;
 
 namespace Camera_Control.Cameras.CameraConfiguration
 {
@@ -36,7 +35,6 @@ namespace Camera_Control.Cameras.CameraConfiguration
 
             title.Content = $"{resourceManager.GetString("StrConfigCamera")} #{camera.Number.ToString()}";
 
-            Actions[] actionsList = (Actions[])Enum.GetValues(typeof(Actions));
 
             FirstCommand.Items.Clear();
             FirstCommand2.Items.Clear();
@@ -281,7 +279,7 @@ namespace Camera_Control.Cameras.CameraConfiguration
                             return;
                         }
 
-                        if ((FirstCommand.SelectedItem != null && FirstCommand2.SelectedItem != null))
+                        if (FirstCommand.SelectedItem != null && FirstCommand2.SelectedItem != null)
                         {
                             cameraConfigurationElement.Element("KVMInputPort").Value = FirstCommand2.SelectedItem.ToString();
                             cameraConfigurationElement.Element("KVMInputPort").Attribute("KVMId").Value = ((Kvm)FirstCommand.SelectedItem).Id.ToString();

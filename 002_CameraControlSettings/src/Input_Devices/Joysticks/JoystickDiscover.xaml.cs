@@ -14,7 +14,7 @@ namespace Camera_Control.Input_Devices.Joysticks
     public partial class JoystickDiscover : Window
     {
         private static readonly NLog.ILogger log = NLog.LogManager.GetCurrentClassLogger();
-        private delegate void updateListboxBackgroundCallback(int state);
+        private delegate void SelectJoystickCallback(int state);
         private List<Task> tasks = new List<Task>();
         private CancellationTokenSource source = new CancellationTokenSource();
         private CancellationToken token;
@@ -32,7 +32,7 @@ namespace Camera_Control.Input_Devices.Joysticks
             token = source.Token;
 
 
-            checkExistingVirtualCampads();
+            checkExistingVirtualJoysticks();
 
             IList<DeviceInstance> joysticks = new List<DeviceInstance>();
             foreach (var deviceInstance in directInput.GetDevices(DeviceType.Joystick, DeviceEnumerationFlags.AllDevices))
@@ -52,7 +52,7 @@ namespace Camera_Control.Input_Devices.Joysticks
                 tasks.Add(Task.Run(() => UpdateJoystick(joystick), token));
             }
         }
-        private void checkExistingVirtualCampads()
+        private void checkExistingVirtualJoysticks()
         {
             // Check if all 4 virtual devices are configured. If they are, disable the virtual device checkbox.
             XDocument xDoc;
@@ -71,7 +71,7 @@ namespace Camera_Control.Input_Devices.Joysticks
             int cnt = 0;
             foreach (XElement joystickConfig in xDoc.Element("cameracontrolsettings").Element("joystickSettings").Elements())
             {
-                if (joystickConfig.Element("JoystickGUID").Value.ToString() == "Virtual Device")
+                if (joystickConfig.Element("JoystickGUID").Value == "Virtual Device")
                     cnt++;
             }
 
@@ -105,14 +105,14 @@ namespace Camera_Control.Input_Devices.Joysticks
                     if ((Math.Abs(state.X - previousState.X) > 1000 ||
                         Math.Abs(state.Y - previousState.Y) > 1000 ||
                         Math.Abs(state.Z - previousState.Z) > 1000)
-                     | buttonPressed)
+                     || buttonPressed)
                     {
 
                         var position_on_list = connectedJoysticksList.Items.IndexOf(joystick.Information.InstanceGuid.ToString());
 
                         log.Info("User pressed or moved joystick (Instance GUID: " + joystick.Information.InstanceGuid.ToString() + ") and this value was selected from the list of connected joysticks");
 
-                        Dispatcher.BeginInvoke(new updateListboxBackgroundCallback(this.UpdateListboxItemBackground), position_on_list);
+                        Dispatcher.BeginInvoke(new SelectJoystickCallback(this.SelectJoystickFromList), position_on_list);
                     }
                 }
 
@@ -120,7 +120,7 @@ namespace Camera_Control.Input_Devices.Joysticks
                 Thread.Sleep(100);
             }
         }
-        private void UpdateListboxItemBackground(int position)
+        private void SelectJoystickFromList(int position)
         {
             connectedJoysticksList.SelectedIndex = position;
             connectedJoysticksList.ScrollIntoView(connectedJoysticksList.SelectedItem);

@@ -16,7 +16,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
 
         public string ItemDesc
         {
-            get { return number.ToString() ?? ""; }
+            get { return number.ToString(); }
         }
 
         public override string ToString()

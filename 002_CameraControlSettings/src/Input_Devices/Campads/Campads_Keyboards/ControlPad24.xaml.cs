@@ -39,7 +39,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
             InitializeComponent();
 
             resourceManager = Camera_Control.Resources.Resources.ResourceManager;
-            title.Content = resourceManager.GetString("StrCampadTitle") + " " + "#" + campad.Number;
+            title.Content = resourceManager.GetString("StrCampadTitle") + " #" + campad.Number;
 
             ReadKeysInformation();
             
@@ -64,16 +64,11 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
             
             if (File.Exists(App.settings_file_path))
             {
-                var cameraControlSettings = XDocument.Load(App.settings_file_path);
-                var campadSettings = cameraControlSettings.Element("cameracontrolsettings").Element("campadSettings");
-                var campads = campadSettings.Elements();
-                foreach (var c in campads)
+                foreach (var c in XDocument.Load(App.settings_file_path).Element("cameracontrolsettings").Element("campadSettings").Elements())
                 {
                     if (int.Parse(c.Attribute("id").Value) == campad.Id)
                     {
-                        var campadKeyAssignments = c.Element("CampadKeyAssignment");
-                        var keys = campadKeyAssignments.Elements();
-                        foreach (var key in keys)
+                        foreach (var key in c.Element("CampadKeyAssignment").Elements())
                         {
                             int index = int.Parse(key.Attribute("number").Value);
                             var b = (SquareButton)FindName($"Button_{index}");
@@ -198,14 +193,11 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
             if (File.Exists(App.settings_file_path))
             {
                 var settings = XDocument.Load(App.settings_file_path);
-                var cameracontrolsettings = settings.Element("cameracontrolsettings");
-                var campadSettings = cameracontrolsettings.Element("campadSettings");
-                foreach (var c in campadSettings.Elements())
+                foreach (var c in settings.Element("cameracontrolsettings").Element("campadSettings").Elements())
                 {
                     if (int.Parse(c.Attribute("id").Value) == campad.Id)
                     {
-                        var campadKeyAssignment = c.Element("CampadKeyAssignment");
-                        foreach (var k in campadKeyAssignment.Elements())
+                        foreach (var k in c.Element("CampadKeyAssignment").Elements())
                         {
                             if (int.Parse(k.Attribute("number").Value) == int.Parse(((SquareButton)sender).Name.Replace("Button_", "")))
                             {

@@ -39,7 +39,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 			// Clearing keys content
 			for (int i = 0; i < 48; i++)
 			{
-				SquareButton? button = this.FindName($"Button_{i}") as SquareButton;
+				SquareButton button = this.FindName($"Button_{i}") as SquareButton;
 				if (button != null)
 				{
 					button.TextBlockText = "";
@@ -224,16 +224,15 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 		/// </summary>
 		private void Button_Click(object sender, RoutedEventArgs e)
 		{
-			if (sender is SquareButton)
+			if (sender is SquareButton button)
 			{
-				var button = sender as SquareButton;
 				string name = button.Name;
 				if (name.StartsWith("Button_"))
 				{
 					int key_number = int.Parse(name.Replace("Button_", ""));
-					AddActionToKey function = new AddActionToKey(campad, key_number);
-					function.Show();
-					function.Closing += ClosingRefresh;
+					AddActionToKey actionWindow = new AddActionToKey(campad, key_number);
+					actionWindow.Show();
+					actionWindow.Closing += ClosingRefresh;
 				}
 			}
 		}

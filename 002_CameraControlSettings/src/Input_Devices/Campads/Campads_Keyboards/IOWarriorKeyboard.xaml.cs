@@ -251,7 +251,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                 {
                     if (int.Parse(e.Attribute("id").Value) == campad.Id)
                     {
-                        int buttonNumber = int.Parse(e.Attribute("id").Value);
+                        int buttonNumber;
 
                         foreach (XElement key in e.Element("CampadKeyAssignment").Elements())
                         {
@@ -493,12 +493,12 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
             {
                 XDocument xDoc = XDocument.Load(App.settings_file_path);
 
-                foreach (XElement e1 in xDoc.Element("cameracontrolsettings").
+                foreach (XElement campadElement in xDoc.Element("cameracontrolsettings").
                                             Element("campadSettings").Elements())
                 {
-                    if (int.Parse(e1.Attribute("id").Value) == campad.Id)
+                    if (int.Parse(campadElement.Attribute("id").Value) == campad.Id)
                     {
-                        foreach (XElement key in e1.Element("CampadKeyAssignment").Elements())
+                        foreach (XElement key in campadElement.Element("CampadKeyAssignment").Elements())
                         {
                             if (int.Parse(key.Attribute("number").Value) == int.Parse(((System.Windows.Controls.TextBox)sender).Name.Replace("Button_", "").Replace("_TB", "")))
                             {
