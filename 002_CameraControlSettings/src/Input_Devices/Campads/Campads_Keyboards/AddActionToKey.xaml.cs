@@ -23,8 +23,8 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
         private int buttonNumber;
         private Campad campad;
         private System.Resources.ResourceManager resourceManager;
-        private static System.Collections.Generic.List<Port> kvm_ins = new System.Collections.Generic.List<Port>();
-        private static System.Collections.Generic.List<Port> kvm_outs = new System.Collections.Generic.List<Port>();
+        private static List<Port> kvm_ins = new List<Port>();
+        private static List<Port> kvm_outs = new List<Port>();
 
 
         // Create a logger for this class
@@ -37,20 +37,20 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
             kvm_ins.Clear();
             kvm_outs.Clear();
-            int result_ins = 0;
-            int result_outs = 0;
+            int max_port_in = 0;
+            int max_port_out = 0;
 
             if (File.Exists(App.settings_file_path))
             {
                 foreach (XElement xe in XDocument.Load(App.settings_file_path).Element("cameracontrolsettings").Element("kvmSettings").Elements())
                 {
-                    if (int.Parse(xe.Element("KVMPortsIn").Value) > result_ins)
+                    if (int.Parse(xe.Element("KVMPortsIn").Value) > max_port_in)
                     {
-                        result_ins = int.Parse(xe.Element("KVMPortsIn").Value);
+                        max_port_in = int.Parse(xe.Element("KVMPortsIn").Value);
                     }
-                    if (int.Parse(xe.Element("KVMPortsOut").Value) > result_outs)
+                    if (int.Parse(xe.Element("KVMPortsOut").Value) > max_port_out)
                     {
-                        result_outs = int.Parse(xe.Element("KVMPortsOut").Value);
+                        max_port_out = int.Parse(xe.Element("KVMPortsOut").Value);
                     }
                 }
                 log.Info("Finished reading information about kvm's number of in and out ports");
@@ -61,11 +61,11 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                 throw new System.IO.FileNotFoundException("Settings file not found. It should be placed or created in: " + App.settings_file_path);
             }
 
-            for(int i=1001; i <= 1000 + result_ins; i++)
+            for(int i=1001; i <= 1000 + max_port_in; i++)
             {
                 kvm_ins.Add(new Port(i));
             }
-            for (int i = 3001; i <= 3000 + result_outs; i++)
+            for (int i = 3001; i <= 3000 + max_port_out; i++)
             {
                 kvm_outs.Add(new Port(i));
             }
@@ -88,7 +88,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
             foreach (Actions action in commands)
             {
-                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                 FirstCommand.Items.Add(attributes[0].Name);
                 SecondCommand.Items.Add(attributes[0].Name);
                 ThirdCommand.Items.Add(attributes[0].Name);
@@ -143,7 +143,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                                         {
                                             foreach (Actions action in Enum.GetValues(typeof(Actions)))
                                             {
-                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                                                 if (action.ToString() == key.Elements().ElementAt(0).Value)
                                                 {
                                                     FirstCommand.SelectedItem = attributes[0].Name;
@@ -205,12 +205,12 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                                                     }
                                                     else if (key.Elements().ElementAt(0).Value == "KVM_IN_OUT")
                                                     {
-                                                        int first = int.Parse(key.Elements().ElementAt(0).Attribute("param").Value.Split(",")[0]);
-                                                        int second = int.Parse(key.Elements().ElementAt(0).Attribute("param").Value.Split(",")[1]);
+                                                        int port_in = int.Parse(key.Elements().ElementAt(0).Attribute("param").Value.Split(",")[0]);
+                                                        int port_out = int.Parse(key.Elements().ElementAt(0).Attribute("param").Value.Split(",")[1]);
 
                                                         foreach (Port kvm_in in FirstCommandParam.Items)
                                                         {
-                                                            if (kvm_in.Number == first)
+                                                            if (kvm_in.Number == port_in)
                                                             {
                                                                 FirstCommandParam.SelectedItem = kvm_in;
                                                                 break;
@@ -219,7 +219,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                                                         foreach (Port kvm_out in FirstCommandParam2.Items)
                                                         {
-                                                            if (kvm_out.Number == second)
+                                                            if (kvm_out.Number == port_out)
                                                             {
                                                                 FirstCommandParam2.SelectedItem = kvm_out;
                                                                 break;
@@ -236,7 +236,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                                         {
                                             foreach (Actions action in Enum.GetValues(typeof(Actions)))
                                             {
-                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                                                 if (action.ToString() == key.Elements().ElementAt(0).Value)
                                                 {
                                                     FirstCommand.SelectedItem = attributes[0].Name;
@@ -254,7 +254,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                                         {
                                             foreach (Actions action in Enum.GetValues(typeof(Actions)))
                                             {
-                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                                                 if (action.ToString() == key.Elements().ElementAt(1).Value)
                                                 {
                                                     SecondCommand.SelectedItem = attributes[0].Name;
@@ -316,12 +316,12 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                                                     }
                                                     else if (key.Elements().ElementAt(1).Value == "KVM_IN_OUT")
                                                     {
-                                                        int first = int.Parse(key.Elements().ElementAt(1).Attribute("param").Value.Split(",")[0]);
-                                                        int second = int.Parse(key.Elements().ElementAt(1).Attribute("param").Value.Split(",")[1]);
+                                                        int port_in = int.Parse(key.Elements().ElementAt(1).Attribute("param").Value.Split(",")[0]);
+                                                        int port_out = int.Parse(key.Elements().ElementAt(1).Attribute("param").Value.Split(",")[1]);
 
                                                         foreach (Port kvm_in in SecondCommandParam.Items)
                                                         {
-                                                            if (kvm_in.Number == first)
+                                                            if (kvm_in.Number == port_in)
                                                             {
                                                                 SecondCommandParam.SelectedItem = kvm_in;
                                                                 break;
@@ -330,7 +330,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                                                         foreach (Port kvm_out in SecondCommandParam2.Items)
                                                         {
-                                                            if (kvm_out.Number == second)
+                                                            if (kvm_out.Number == port_out)
                                                             {
                                                                 SecondCommandParam2.SelectedItem = kvm_out;
                                                                 break;
@@ -347,7 +347,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                                         {
                                             foreach (Actions action in Enum.GetValues(typeof(Actions)))
                                             {
-                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                                                 if (action.ToString() == key.Elements().ElementAt(1).Value)
                                                 {
                                                     SecondCommand.SelectedItem = attributes[0].Name;
@@ -365,7 +365,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                                         {
                                             foreach (Actions action in Enum.GetValues(typeof(Actions)))
                                             {
-                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                                                 if (action.ToString() == key.Elements().ElementAt(2).Value)
                                                 {
                                                     ThirdCommand.SelectedItem = attributes[0].Name;
@@ -427,12 +427,12 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                                                     }
                                                     else if (key.Elements().ElementAt(2).Value == "KVM_IN_OUT")
                                                     {
-                                                        int first = int.Parse(key.Elements().ElementAt(2).Attribute("param").Value.Split(",")[0]);
-                                                        int second = int.Parse(key.Elements().ElementAt(2).Attribute("param").Value.Split(",")[1]);
+                                                        int port_in = int.Parse(key.Elements().ElementAt(2).Attribute("param").Value.Split(",")[0]);
+                                                        int port_out = int.Parse(key.Elements().ElementAt(2).Attribute("param").Value.Split(",")[1]);
 
                                                         foreach (Port kvm_in in ThirdCommandParam.Items)
                                                         {
-                                                            if (kvm_in.Number == first)
+                                                            if (kvm_in.Number == port_in)
                                                             {
                                                                 ThirdCommandParam.SelectedItem = kvm_in;
                                                                 break;
@@ -441,7 +441,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                                                         foreach (Port kvm_out in ThirdCommandParam2.Items)
                                                         {
-                                                            if (kvm_out.Number == second)
+                                                            if (kvm_out.Number == port_out)
                                                             {
                                                                 ThirdCommandParam2.SelectedItem = kvm_out;
                                                                 break;
@@ -458,7 +458,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                                         {
                                             foreach (Actions action in Enum.GetValues(typeof(Actions)))
                                             {
-                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                                                 if (action.ToString() == key.Elements().ElementAt(2).Value)
                                                 {
                                                     ThirdCommand.SelectedItem = attributes[0].Name;
@@ -476,7 +476,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                                         {
                                             foreach (Actions action in Enum.GetValues(typeof(Actions)))
                                             {
-                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                                                 if (action.ToString() == key.Elements().ElementAt(3).Value)
                                                 {
                                                     FourthCommand.SelectedItem = attributes[0].Name;
@@ -538,12 +538,12 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                                                     }
                                                     else if (key.Elements().ElementAt(3).Value == "KVM_IN_OUT")
                                                     {
-                                                        int first = int.Parse(key.Elements().ElementAt(3).Attribute("param").Value.Split(",")[0]);
-                                                        int second = int.Parse(key.Elements().ElementAt(3).Attribute("param").Value.Split(",")[1]);
+                                                        int port_in = int.Parse(key.Elements().ElementAt(3).Attribute("param").Value.Split(",")[0]);
+                                                        int port_out = int.Parse(key.Elements().ElementAt(3).Attribute("param").Value.Split(",")[1]);
 
                                                         foreach (Port kvm_in in FourthCommandParam.Items)
                                                         {
-                                                            if (kvm_in.Number == first)
+                                                            if (kvm_in.Number == port_in)
                                                             {
                                                                 FourthCommandParam.SelectedItem = kvm_in;
                                                                 break;
@@ -552,7 +552,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                                                         foreach (Port kvm_out in FourthCommandParam2.Items)
                                                         {
-                                                            if (kvm_out.Number == second)
+                                                            if (kvm_out.Number == port_out)
                                                             {
                                                                 FourthCommandParam2.SelectedItem = kvm_out;
                                                                 break;
@@ -569,7 +569,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
                                         {
                                             foreach (Actions action in Enum.GetValues(typeof(Actions)))
                                             {
-                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                                                 if (action.ToString() == key.Elements().ElementAt(3).Value)
                                                 {
                                                     FourthCommand.SelectedItem = attributes[0].Name;
@@ -682,9 +682,9 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                         if (found == false)
                         {
-                            XElement st = new XElement("CampadKey");
-                            st.Add(new XAttribute("number", buttonNumber));
-                            XElement result = addKeyAction(st);
+                            XElement newCampadKey = new XElement("CampadKey");
+                            newCampadKey.Add(new XAttribute("number", buttonNumber));
+                            XElement result = addKeyAction(newCampadKey);
                             if (result == null)
                             {
                                 break;
@@ -728,7 +728,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                         foreach (Actions action in commands)
                         {
-                            System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                            System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                             if (attributes[0].Name == FirstCommand.SelectedItem.ToString())
                             {
                                 result = new XElement("CampadAction", action);
@@ -755,7 +755,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                         foreach (Actions action in commands)
                         {
-                            System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                            System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                             if (attributes[0].Name == FirstCommand.SelectedItem.ToString())
                             {
                                 result = new XElement("CampadAction", action);
@@ -800,7 +800,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                     foreach (Actions action in commands)
                     {
-                        System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                        System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                         if (attributes[0].Name == FirstCommand.SelectedItem.ToString())
                         {
                             result = new XElement("CampadAction", action);
@@ -831,7 +831,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                         foreach (Actions action in commands)
                         {
-                            System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                            System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                             if (attributes[0].Name == SecondCommand.SelectedItem.ToString())
                             {
                                 result = new XElement("CampadAction", action);
@@ -858,7 +858,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                         foreach (Actions action in commands)
                         {
-                            System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                            System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                             if (attributes[0].Name == SecondCommand.SelectedItem.ToString())
                             {
                                 result = new XElement("CampadAction", action);
@@ -903,7 +903,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                     foreach (Actions action in commands)
                     {
-                        System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                        System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                         if (attributes[0].Name == SecondCommand.SelectedItem.ToString())
                         {
                             result = new XElement("CampadAction", action);
@@ -926,7 +926,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                         foreach (Actions action in commands)
                         {
-                            System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                            System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                             if (attributes[0].Name == ThirdCommand.SelectedItem.ToString())
                             {
                                 result = new XElement("CampadAction", action);
@@ -953,7 +953,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                         foreach (Actions action in commands)
                         {
-                            System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                            System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                             if (attributes[0].Name == ThirdCommand.SelectedItem.ToString())
                             {
                                 result = new XElement("CampadAction", action);
@@ -998,7 +998,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                     foreach (Actions action in commands)
                     {
-                        System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                        System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                         if (attributes[0].Name == ThirdCommand.SelectedItem.ToString())
                         {
                             result = new XElement("CampadAction", action);
@@ -1021,7 +1021,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                         foreach (Actions action in commands)
                         {
-                            System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                            System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                             if (attributes[0].Name == FourthCommand.SelectedItem.ToString())
                             {
                                 result = new XElement("CampadAction", action);
@@ -1048,7 +1048,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                         foreach (Actions action in commands)
                         {
-                            System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                            System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                             if (attributes[0].Name == FourthCommand.SelectedItem.ToString())
                             {
                                 result = new XElement("CampadAction", action);
@@ -1093,7 +1093,7 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                     foreach (Actions action in commands)
                     {
-                        System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = ((System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false));
+                        System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (System.ComponentModel.DataAnnotations.DisplayAttribute[])action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false);
                         if (attributes[0].Name == FourthCommand.SelectedItem.ToString())
                         {
                             result = new XElement("CampadAction", action);
@@ -1307,9 +1307,9 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                     if (FirstCommand.SelectedItem != null && FirstCommand.SelectedItem.ToString().Equals("SELECT ROOM") && FirstCommandParam.SelectedItem != null)
                     {
-                        foreach (int z in ((Room)FirstCommandParam.SelectedItem).Cameras)
+                        foreach (int camera_id in ((Room)FirstCommandParam.SelectedItem).Cameras)
                         {
-                            SecondCommandParam.Items.Add(ReadCamerasInformation(z));
+                            SecondCommandParam.Items.Add(ReadCamerasInformation(camera_id));
                         }
                     }
                     else if (File.Exists(App.settings_file_path))
@@ -1428,20 +1428,20 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
             {
                 System.Xml.Linq.XDocument doc = System.Xml.Linq.XDocument.Load(App.settings_file_path);
 
-                Camera fillList = null;
+                Camera camera = null;
 
                 foreach (System.Xml.Linq.XElement item in doc.Element("cameracontrolsettings").Element("cameraSettings").Elements())
                 {
                     if (int.Parse(item.Attribute("id").Value) == cameraId)
                     {
-                        fillList = new Camera(item);
+                        camera = new Camera(item);
                         break;
                     }
                 }
 
                 log.Info("Finished reading information for a camera (ID: " + cameraId.ToString() + ").");
 
-                return fillList;
+                return camera;
             }
             else
             {
@@ -1489,16 +1489,16 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                     if (FirstCommand.SelectedItem != null && FirstCommand.SelectedItem.ToString().Equals("SELECT ROOM") && FirstCommandParam.SelectedItem != null)
                     {
-                        foreach (int z in ((Room)FirstCommandParam.SelectedItem).Cameras)
+                        foreach (int camera_id in ((Room)FirstCommandParam.SelectedItem).Cameras)
                         {
-                            ThirdCommandParam.Items.Add(ReadCamerasInformation(z));
+                            ThirdCommandParam.Items.Add(ReadCamerasInformation(camera_id));
                         }
                     }
                     else if (SecondCommand.SelectedItem != null && SecondCommand.SelectedItem.ToString().Equals("SELECT ROOM") && SecondCommandParam.SelectedItem != null)
                     {
-                        foreach (int z in ((Room)SecondCommandParam.SelectedItem).Cameras)
+                        foreach (int camera_id in ((Room)SecondCommandParam.SelectedItem).Cameras)
                         {
-                            ThirdCommandParam.Items.Add(ReadCamerasInformation(z));
+                            ThirdCommandParam.Items.Add(ReadCamerasInformation(camera_id));
                         }
                     }
                     else if (File.Exists(App.settings_file_path))
@@ -1649,23 +1649,23 @@ namespace Camera_Control.Input_Devices.Campads.Campads_Keyboards
 
                     if (FirstCommand.SelectedItem != null && FirstCommand.SelectedItem.ToString().Equals("SELECT ROOM") && FirstCommandParam.SelectedItem != null)
                     {
-                        foreach (int z in ((Room)FirstCommandParam.SelectedItem).Cameras)
+                        foreach (int camera_id in ((Room)FirstCommandParam.SelectedItem).Cameras)
                         {
-                            FourthCommandParam.Items.Add(ReadCamerasInformation(z));
+                            FourthCommandParam.Items.Add(ReadCamerasInformation(camera_id));
                         }
                     }
                     else if (SecondCommand.SelectedItem != null && SecondCommand.SelectedItem.ToString().Equals("SELECT ROOM") && SecondCommandParam.SelectedItem != null)
                     {
-                        foreach (int z in ((Room)SecondCommandParam.SelectedItem).Cameras)
+                        foreach (int camera_id in ((Room)SecondCommandParam.SelectedItem).Cameras)
                         {
-                            FourthCommandParam.Items.Add(ReadCamerasInformation(z));
+                            FourthCommandParam.Items.Add(ReadCamerasInformation(camera_id));
                         }
                     }
                     else if (ThirdCommand.SelectedItem != null && ThirdCommand.SelectedItem.ToString().Equals("SELECT ROOM") && ThirdCommandParam.SelectedItem != null)
                     {
-                        foreach (int z in ((Room)ThirdCommandParam.SelectedItem).Cameras)
+                        foreach (int camera_id in ((Room)ThirdCommandParam.SelectedItem).Cameras)
                         {
-                            FourthCommandParam.Items.Add(ReadCamerasInformation(z));
+                            FourthCommandParam.Items.Add(ReadCamerasInformation(camera_id));
                         }
                     }
                     else if (File.Exists(App.settings_file_path))

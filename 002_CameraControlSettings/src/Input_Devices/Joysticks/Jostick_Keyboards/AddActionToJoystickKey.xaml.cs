@@ -89,7 +89,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
             this.FourthCommand.Items.Clear();
             foreach (Camera_Control.Enums.Actions action in list)
             {
-                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[]);
+                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
                 FirstCommand.Items.Add(attributes[0].Name);
                 SecondCommand.Items.Add(attributes[0].Name);
@@ -151,7 +151,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                                         {
                                             foreach (Camera_Control.Enums.Actions action in Enum.GetValues(typeof(Camera_Control.Enums.Actions)))
                                             {
-                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[]);
+                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
                                                 if (action.ToString() == jskNode.Elements().ElementAt(0).Value)
                                                 {
@@ -228,7 +228,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                                         {
                                             foreach (Camera_Control.Enums.Actions action in Enum.GetValues(typeof(Camera_Control.Enums.Actions)))
                                             {
-                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[]);
+                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
                                                 if (action.ToString() == jskNode.Elements().ElementAt(0).Value)
                                                 {
@@ -251,7 +251,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                                         {
                                             foreach (Camera_Control.Enums.Actions action in Enum.GetValues(typeof(Camera_Control.Enums.Actions)))
                                             {
-                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[]);
+                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
                                                 if (action.ToString() == jskNode.Elements().ElementAt(1).Value)
                                                 {
@@ -328,7 +328,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                                         {
                                             foreach (Camera_Control.Enums.Actions action in Enum.GetValues(typeof(Camera_Control.Enums.Actions)))
                                             {
-                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[]);
+                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
                                                 if (action.ToString() == jskNode.Elements().ElementAt(1).Value)
                                                 {
@@ -351,7 +351,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                                         {
                                             foreach (Camera_Control.Enums.Actions action in Enum.GetValues(typeof(Camera_Control.Enums.Actions)))
                                             {
-                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[]);
+                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
                                                 if (action.ToString() == jskNode.Elements().ElementAt(2).Value)
                                                 {
@@ -428,7 +428,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                                         {
                                             foreach (Camera_Control.Enums.Actions action in Enum.GetValues(typeof(Camera_Control.Enums.Actions)))
                                             {
-                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[]);
+                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
                                                 if (action.ToString() == jskNode.Elements().ElementAt(2).Value)
                                                 {
@@ -451,7 +451,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                                         {
                                             foreach (Camera_Control.Enums.Actions action in Enum.GetValues(typeof(Camera_Control.Enums.Actions)))
                                             {
-                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[]);
+                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
                                                 if (action.ToString() == jskNode.Elements().ElementAt(3).Value)
                                                 {
@@ -528,7 +528,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                                         {
                                             foreach (Camera_Control.Enums.Actions action in Enum.GetValues(typeof(Camera_Control.Enums.Actions)))
                                             {
-                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = (action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[]);
+                                                System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
                                                 if (action.ToString() == jskNode.Elements().ElementAt(3).Value)
                                                 {
@@ -555,8 +555,6 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                 log.Error("Settings file not found while trying to read camera information. It should be placed or created in: " + App.settings_file_path);
                 throw new FileNotFoundException("Settings file not found. It should be placed or created in: " + App.settings_file_path);
             }
-
-            return;
         }
         /// <summary>
         /// Event called when cancel button is clicked. Close the window.
@@ -786,9 +784,9 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                 XElement jskCommand = null;
 
                 foreach (Camera_Control.Enums.Actions action in list)
-                    if (((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0]).Name == FirstCommand.SelectedItem.ToString())
+                    if ((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0].Name == FirstCommand.SelectedItem.ToString())
                         jskCommand = new XElement("CampadAction", action);
-                jskCommand.Add(new XAttribute("param", ((Port)(FirstCommandParam.SelectedItem)).Number + "," + ((Port)(FirstCommandParam2.SelectedItem)).Number));
+                jskCommand.Add(new XAttribute("param", ((Port)FirstCommandParam.SelectedItem).Number + "," + ((Port)FirstCommandParam2.SelectedItem).Number));
                 key.Add(jskCommand);
             }
             else if (FirstCommand.SelectedItem.ToString() == "SELECT ROOM" ||
@@ -803,19 +801,19 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                     XElement jskAction = null;
 
                     foreach (Camera_Control.Enums.Actions action in list)
-                        if (((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0]).Name == FirstCommand.SelectedItem.ToString())
+                        if ((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0].Name == FirstCommand.SelectedItem.ToString())
                             jskAction = new XElement("JoystickAction", action);
 
                     if (FirstCommand.SelectedItem.ToString() == "SELECT ROOM")
-                        jskAction.Add(new XAttribute("param", ((Room)(FirstCommandParam.SelectedItem)).Id));
+                        jskAction.Add(new XAttribute("param", ((Room)FirstCommandParam.SelectedItem).Id));
                     else if (FirstCommand.SelectedItem.ToString() == "SELECT CAMERA")
-                        jskAction.Add(new XAttribute("param", ((Camera_Control_Common.Camera)(FirstCommandParam.SelectedItem)).Id));
+                        jskAction.Add(new XAttribute("param", ((Camera_Control_Common.Camera)FirstCommandParam.SelectedItem).Id));
                     else if (FirstCommand.SelectedItem.ToString() == "SELECT KVM")
-                        jskAction.Add(new XAttribute("param", ((Kvm)(FirstCommandParam.SelectedItem)).Id));
+                        jskAction.Add(new XAttribute("param", ((Kvm)FirstCommandParam.SelectedItem).Id));
                     else if (FirstCommand.SelectedItem.ToString() == "SELECT VIDEO MIXER")
-                        jskAction.Add(new XAttribute("param", ((VideoMixer)(FirstCommandParam.SelectedItem)).Id));
+                        jskAction.Add(new XAttribute("param", ((VideoMixer)FirstCommandParam.SelectedItem).Id));
                     else if (FirstCommand.SelectedItem.ToString() == "SELECT BQ CONTACT")
-                        jskAction.Add(new XAttribute("param", ((BQContact)(FirstCommandParam.SelectedItem)).Id));
+                        jskAction.Add(new XAttribute("param", ((BQContact)FirstCommandParam.SelectedItem).Id));
 
                     key.Add(jskAction);
                 }
@@ -837,7 +835,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                 XElement jskCommand = null;
 
                 foreach (Camera_Control.Enums.Actions action in list)
-                    if (((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0]).Name == FirstCommand.SelectedItem.ToString())
+                    if ((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0].Name == FirstCommand.SelectedItem.ToString())
                         jskCommand = new XElement("JoystickAction", action);
 
                 key.Add(jskCommand);
@@ -857,10 +855,10 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                     XElement jskCommand = null;
 
                     foreach (Camera_Control.Enums.Actions action in list)
-                        if (((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0]).Name == SecondCommand.SelectedItem.ToString())
+                        if ((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0].Name == SecondCommand.SelectedItem.ToString())
                             jskCommand = new XElement("CampadAction", action);
 
-                    jskCommand.Add(new XAttribute("param", ((Port)(SecondCommandParam.SelectedItem)).Number + "," + ((Port)(SecondCommandParam2.SelectedItem)).Number));
+                    jskCommand.Add(new XAttribute("param", ((Port)SecondCommandParam.SelectedItem).Number + "," + ((Port)SecondCommandParam2.SelectedItem).Number));
                     key.Add(jskCommand);
                 }
                 else if (SecondCommand.SelectedItem.ToString() == "SELECT ROOM" ||
@@ -875,19 +873,19 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                         XElement jskAction = null;
 
                         foreach (Camera_Control.Enums.Actions action in list)
-                            if (((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0]).Name == SecondCommand.SelectedItem.ToString())
+                            if ((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0].Name == SecondCommand.SelectedItem.ToString())
                                 jskAction = new XElement("JoystickAction", action);
 
                         if (SecondCommand.SelectedItem.ToString() == "SELECT ROOM")
-                            jskAction.Add(new XAttribute("param", ((Room)(SecondCommandParam.SelectedItem)).Id));
+                            jskAction.Add(new XAttribute("param", ((Room)SecondCommandParam.SelectedItem).Id));
                         else if (SecondCommand.SelectedItem.ToString() == "SELECT CAMERA")
-                            jskAction.Add(new XAttribute("param", ((Camera_Control_Common.Camera)(SecondCommandParam.SelectedItem)).Id));
+                            jskAction.Add(new XAttribute("param", ((Camera_Control_Common.Camera)SecondCommandParam.SelectedItem).Id));
                         else if (SecondCommand.SelectedItem.ToString() == "SELECT KVM")
-                            jskAction.Add(new XAttribute("param", ((Kvm)(SecondCommandParam.SelectedItem)).Id));
+                            jskAction.Add(new XAttribute("param", ((Kvm)SecondCommandParam.SelectedItem).Id));
                         else if (SecondCommand.SelectedItem.ToString() == "SELECT VIDEO MIXER")
-                            jskAction.Add(new XAttribute("param", ((VideoMixer)(SecondCommandParam.SelectedItem)).Id));
+                            jskAction.Add(new XAttribute("param", ((VideoMixer)SecondCommandParam.SelectedItem).Id));
                         else if (SecondCommand.SelectedItem.ToString() == "SELECT BQ CONTACT")
-                            jskAction.Add(new XAttribute("param", ((BQContact)(SecondCommandParam.SelectedItem)).Id));
+                            jskAction.Add(new XAttribute("param", ((BQContact)SecondCommandParam.SelectedItem).Id));
 
                         key.Add(jskAction);
                     }
@@ -909,7 +907,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                     XElement jskCommand = null;
 
                     foreach (Camera_Control.Enums.Actions action in list)
-                        if (((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0]).Name == SecondCommand.SelectedItem.ToString())
+                        if ((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0].Name == SecondCommand.SelectedItem.ToString())
                             jskCommand = new XElement("JoystickAction", action);
 
                     key.Add(jskCommand);
@@ -930,10 +928,10 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                     XElement jskCommand = null;
 
                     foreach (Camera_Control.Enums.Actions action in list)
-                        if (((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0]).Name == ThirdCommand.SelectedItem.ToString())
+                        if ((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0].Name == ThirdCommand.SelectedItem.ToString())
                             jskCommand = new XElement("CampadAction", action);
 
-                    jskCommand.Add(new XAttribute("param", ((Port)(ThirdCommandParam.SelectedItem)).Number + "," + ((Port)(ThirdCommandParam2.SelectedItem)).Number));
+                    jskCommand.Add(new XAttribute("param", ((Port)ThirdCommandParam.SelectedItem).Number + "," + ((Port)ThirdCommandParam2.SelectedItem).Number));
                     key.Add(jskCommand);
                 }
                 else if (ThirdCommand.SelectedItem.ToString() == "SELECT ROOM" ||
@@ -948,19 +946,19 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                         XElement jskAction = null;
 
                         foreach (Camera_Control.Enums.Actions action in list)
-                            if (((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0]).Name == ThirdCommand.SelectedItem.ToString())
+                            if ((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0].Name == ThirdCommand.SelectedItem.ToString())
                                 jskAction = new XElement("JoystickAction", action);
 
                         if (ThirdCommand.SelectedItem.ToString() == "SELECT ROOM")
-                            jskAction.Add(new XAttribute("param", ((Room)(ThirdCommandParam.SelectedItem)).Id));
+                            jskAction.Add(new XAttribute("param", ((Room)ThirdCommandParam.SelectedItem).Id));
                         else if (ThirdCommand.SelectedItem.ToString() == "SELECT CAMERA")
-                            jskAction.Add(new XAttribute("param", ((Camera_Control_Common.Camera)(ThirdCommandParam.SelectedItem)).Id));
+                            jskAction.Add(new XAttribute("param", ((Camera_Control_Common.Camera)ThirdCommandParam.SelectedItem).Id));
                         else if (ThirdCommand.SelectedItem.ToString() == "SELECT KVM")
-                            jskAction.Add(new XAttribute("param", ((Kvm)(ThirdCommandParam.SelectedItem)).Id));
+                            jskAction.Add(new XAttribute("param", ((Kvm)ThirdCommandParam.SelectedItem).Id));
                         else if (ThirdCommand.SelectedItem.ToString() == "SELECT VIDEO MIXER")
-                            jskAction.Add(new XAttribute("param", ((VideoMixer)(ThirdCommandParam.SelectedItem)).Id));
+                            jskAction.Add(new XAttribute("param", ((VideoMixer)ThirdCommandParam.SelectedItem).Id));
                         else if (ThirdCommand.SelectedItem.ToString() == "SELECT BQ CONTACT")
-                            jskAction.Add(new XAttribute("param", ((BQContact)(ThirdCommandParam.SelectedItem)).Id));
+                            jskAction.Add(new XAttribute("param", ((BQContact)ThirdCommandParam.SelectedItem).Id));
 
                         key.Add(jskAction);
                     }
@@ -982,7 +980,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                     XElement jskCommand = null;
 
                     foreach (Camera_Control.Enums.Actions action in list)
-                        if (((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0]).Name == ThirdCommand.SelectedItem.ToString())
+                        if ((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0].Name == ThirdCommand.SelectedItem.ToString())
                             jskCommand = new XElement("JoystickAction", action);
 
                     key.Add(jskCommand);
@@ -1003,10 +1001,10 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                     XElement jskCommand = null;
 
                     foreach (Camera_Control.Enums.Actions action in list)
-                        if (((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0]).Name == FourthCommand.SelectedItem.ToString())
+                        if ((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0].Name == FourthCommand.SelectedItem.ToString())
                             jskCommand = new XElement("CampadAction", action);
 
-                    jskCommand.Add(new XAttribute("param", ((Port)(FourthCommandParam.SelectedItem)).Number + "," + ((Port)(FourthCommandParam2.SelectedItem)).Number));
+                    jskCommand.Add(new XAttribute("param", ((Port)FourthCommandParam.SelectedItem).Number + "," + ((Port)FourthCommandParam2.SelectedItem).Number));
                     key.Add(jskCommand);
                 }
                 else if (FourthCommand.SelectedItem.ToString() == "SELECT ROOM" ||
@@ -1021,19 +1019,19 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                         XElement jskAction = null;
 
                         foreach (Camera_Control.Enums.Actions action in list)
-                            if (((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0]).Name == FourthCommand.SelectedItem.ToString())
+                            if ((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0].Name == FourthCommand.SelectedItem.ToString())
                                 jskAction = new XElement("JoystickAction", action);
 
                         if (FourthCommand.SelectedItem.ToString() == "SELECT ROOM")
-                            jskAction.Add(new XAttribute("param", ((Room)(FourthCommandParam.SelectedItem)).Id));
+                            jskAction.Add(new XAttribute("param", ((Room)FourthCommandParam.SelectedItem).Id));
                         else if (FourthCommand.SelectedItem.ToString() == "SELECT CAMERA")
-                            jskAction.Add(new XAttribute("param", ((Camera_Control_Common.Camera)(FourthCommandParam.SelectedItem)).Id));
+                            jskAction.Add(new XAttribute("param", ((Camera_Control_Common.Camera)FourthCommandParam.SelectedItem).Id));
                         else if (FourthCommand.SelectedItem.ToString() == "SELECT KVM")
-                            jskAction.Add(new XAttribute("param", ((Kvm)(FourthCommandParam.SelectedItem)).Id));
+                            jskAction.Add(new XAttribute("param", ((Kvm)FourthCommandParam.SelectedItem).Id));
                         else if (FourthCommand.SelectedItem.ToString() == "SELECT VIDEO MIXER")
-                            jskAction.Add(new XAttribute("param", ((VideoMixer)(FourthCommandParam.SelectedItem)).Id));
+                            jskAction.Add(new XAttribute("param", ((VideoMixer)FourthCommandParam.SelectedItem).Id));
                         else if (FourthCommand.SelectedItem.ToString() == "SELECT BQ CONTACT")
-                            jskAction.Add(new XAttribute("param", ((BQContact)(FourthCommandParam.SelectedItem)).Id));
+                            jskAction.Add(new XAttribute("param", ((BQContact)FourthCommandParam.SelectedItem).Id));
 
                         key.Add(jskAction);
                     }
@@ -1055,7 +1053,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                     XElement jskCommand = null;
 
                     foreach (Camera_Control.Enums.Actions action in list)
-                        if (((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0]).Name == FourthCommand.SelectedItem.ToString())
+                        if ((action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[])[0].Name == FourthCommand.SelectedItem.ToString())
                             jskCommand = new XElement("JoystickAction", action);
 
                     key.Add(jskCommand);
@@ -1297,7 +1295,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
 
                     if (FirstCommand.SelectedItem?.ToString() == "SELECT ROOM" && FirstCommandParam.SelectedItem != null)
                     {
-                        foreach(int camera_id in ((Room)(FirstCommandParam.SelectedItem)).Cameras)
+                        foreach(int camera_id in ((Room)FirstCommandParam.SelectedItem).Cameras)
                         {
                             SecondCommandParam.Items.Add(ReadCamerasInformation(camera_id));
                         }
@@ -1493,7 +1491,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
 
                     if (FirstCommand.SelectedItem?.ToString() == "SELECT ROOM" && FirstCommandParam.SelectedItem != null)
                     {
-                        foreach (int camera_id in ((Room)(FirstCommandParam.SelectedItem)).Cameras)
+                        foreach (int camera_id in ((Room)FirstCommandParam.SelectedItem).Cameras)
                         {
                             ThirdCommandParam.Items.Add(ReadCamerasInformation(camera_id));
                         }
@@ -1502,7 +1500,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                     }
                     else if (SecondCommand.SelectedItem?.ToString() == "SELECT ROOM" && SecondCommandParam.SelectedItem != null)
                     {
-                        foreach (int camera_id in ((Room)(SecondCommandParam.SelectedItem)).Cameras)
+                        foreach (int camera_id in ((Room)SecondCommandParam.SelectedItem).Cameras)
                         {
                             ThirdCommandParam.Items.Add(ReadCamerasInformation(camera_id));
                         }
@@ -1666,7 +1664,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
 
                     if (FirstCommand.SelectedItem?.ToString() == "SELECT ROOM" && FirstCommandParam.SelectedItem != null)
                     {
-                        foreach (int camera_id in ((Room)(FirstCommandParam.SelectedItem)).Cameras)
+                        foreach (int camera_id in ((Room)FirstCommandParam.SelectedItem).Cameras)
                         {
                             FourthCommandParam.Items.Add(ReadCamerasInformation(camera_id));
                         }
@@ -1675,7 +1673,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                     }
                     else if (SecondCommand.SelectedItem?.ToString() == "SELECT ROOM" && SecondCommandParam.SelectedItem != null)
                     {
-                        foreach (int camera_id in ((Room)(SecondCommandParam.SelectedItem)).Cameras)
+                        foreach (int camera_id in ((Room)SecondCommandParam.SelectedItem).Cameras)
                         {
                             FourthCommandParam.Items.Add(ReadCamerasInformation(camera_id));
                         }
@@ -1684,7 +1682,7 @@ namespace Camera_Control.Input_Devices.Joysticks.Jostick_Keyboards
                     }
                     else if (ThirdCommand.SelectedItem?.ToString() == "SELECT ROOM" && ThirdCommandParam.SelectedItem != null)
                     {
-                        foreach (int camera_id in ((Room)(ThirdCommandParam.SelectedItem)).Cameras)
+                        foreach (int camera_id in ((Room)ThirdCommandParam.SelectedItem).Cameras)
                         {
                             FourthCommandParam.Items.Add(ReadCamerasInformation(camera_id));
                         }
