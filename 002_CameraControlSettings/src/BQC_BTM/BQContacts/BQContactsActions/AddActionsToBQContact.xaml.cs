@@ -33,22 +33,22 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 			// get number of ports of the kvm's
 			kvm_ins.Clear();
 			kvm_outs.Clear();
-			int maxMumberInPorts = 0;
-			int maxMumberOutPorts = 0;
+			int maxNumberInPorts = 0;
+			int maxNumberOutPorts = 0;
 
 			if (System.IO.File.Exists(App.settings_file_path))
 			{
 				XDocument xdoc = XDocument.Load(App.settings_file_path);
-				foreach (XElement XMLRoom in xdoc.Element("cameracontrolsettings")!.Element("kvmSettings")!.Elements())
+				foreach (XElement XMLKvm in xdoc.Element("cameracontrolsettings").Element("kvmSettings").Elements())
 				{
-					if (int.Parse(XMLRoom.Element("KVMPortsIn")!.Value) > maxMumberInPorts)
+					if (int.Parse(XMLKvm.Element("KVMPortsIn").Value) > maxNumberInPorts)
 					{
-						maxMumberInPorts = int.Parse(XMLRoom.Element("KVMPortsIn")!.Value);
+						maxNumberInPorts = int.Parse(XMLKvm.Element("KVMPortsIn").Value);
 					}
 
-					if (int.Parse(XMLRoom.Element("KVMPortsOut")!.Value) > maxMumberOutPorts)
+					if (int.Parse(XMLKvm.Element("KVMPortsOut").Value) > maxNumberOutPorts)
 					{
-						maxMumberOutPorts = int.Parse(XMLRoom.Element("KVMPortsOut")!.Value);
+						maxNumberOutPorts = int.Parse(XMLKvm.Element("KVMPortsOut").Value);
 					}
 				}
 				log.Info("Finished reading information about kvm's number of in and out ports");
@@ -60,12 +60,12 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 			}
 
 			// create KVM ports
-			for (int i = 1001; i <= maxMumberInPorts + 1000; i++)
+			for (int i = 1001; i <= maxNumberInPorts + 1000; i++)
 			{
 				kvm_ins.Add(new Port(i));
 			}
 
-			for (int i = 3001; i <= maxMumberOutPorts + 3000; i++)
+			for (int i = 3001; i <= maxNumberOutPorts + 3000; i++)
 			{
 				kvm_outs.Add(new Port(i));
 			}
@@ -89,9 +89,9 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 			ThirdCommand.Items.Clear();
 			FourthCommand.Items.Clear();
 
-			foreach (Camera_Control.Enums.Actions eachVal in actions)
+			foreach (Camera_Control.Enums.Actions action in actions)
 			{
-				System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+				System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 				FirstCommand.Items.Add(attributes[0].Name);
 				SecondCommand.Items.Add(attributes[0].Name);
 				ThirdCommand.Items.Add(attributes[0].Name);
@@ -134,30 +134,30 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 			{
 				XDocument xdoc = XDocument.Load(App.settings_file_path);
 
-				foreach (XElement XMLBQContact in xdoc.Element("cameracontrolsettings")!.Element("BQContactSettings")!.Elements())
+				foreach (XElement XMLBQContact in xdoc.Element("cameracontrolsettings").Element("BQContactSettings").Elements())
 				{
 
-					if (int.Parse(XMLBQContact.Attribute("id")!.Value) == BQContact.Id)
+					if (int.Parse(XMLBQContact.Attribute("id").Value) == BQContact.Id)
 					{
 						// Loop over the BQ Contact input ports to find the one with the number we want
-						foreach (XElement XMLBQContactInputPort in XMLBQContact.Element("BQContactInputPorts")!.Elements())
+						foreach (XElement XMLBQContactInputPort in XMLBQContact.Element("BQContactInputPorts").Elements())
 						{
-							if (int.Parse(XMLBQContactInputPort.Attribute("number")!.Value) == inputNumber)
+							if (int.Parse(XMLBQContactInputPort.Attribute("number").Value) == inputNumber)
 							{
 								// KEY PRESSED CONFIGURATION
 								XElement inputPortConfiguration = null;
 
 								if (phase == "CONNECTED")
 								{
-									inputPortConfiguration = XMLBQContactInputPort.Element("BQContactCONNECTEDActions")!;
+									inputPortConfiguration = XMLBQContactInputPort.Element("BQContactCONNECTEDActions");
 								}
 								else if (phase == "TRANSITION")
 								{
-									inputPortConfiguration = XMLBQContactInputPort.Element("BQContactTRANSITIONActions")!;
+									inputPortConfiguration = XMLBQContactInputPort.Element("BQContactTRANSITIONActions");
 								}
 								else if (phase == "DISCONNECTED")
 								{
-									inputPortConfiguration = XMLBQContactInputPort.Element("BQContactDISCONNECTEDActions")!;
+									inputPortConfiguration = XMLBQContactInputPort.Element("BQContactDISCONNECTEDActions");
 								}
 
 								for (int i = 0; i < inputPortConfiguration.Elements().Count(); i++)
@@ -177,11 +177,11 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 										{
 											Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
 
-											foreach (Camera_Control.Enums.Actions eachVal in actions)
+											foreach (Camera_Control.Enums.Actions action in actions)
 											{
-												System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+												System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
-												if (eachVal.ToString() == inputPortConfiguration.Elements().ElementAt(0).Value)
+												if (action.ToString() == inputPortConfiguration.Elements().ElementAt(0).Value)
 												{
 													FirstCommand.SelectedItem = attributes[0].Name;
 
@@ -189,7 +189,7 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													{
 														foreach (Room room in FirstCommandParam.Items)
 														{
-															if (room.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(0).Attribute("param")!.Value))
+															if (room.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(0).Attribute("param").Value))
 															{
 																FirstCommandParam.SelectedItem = room;
 
@@ -201,7 +201,7 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													{
 														foreach (Camera camera in FirstCommandParam.Items)
 														{
-															if (camera.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(0).Attribute("param")!.Value))
+															if (camera.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(0).Attribute("param").Value))
 															{
 																FirstCommandParam.SelectedItem = camera;
 																break;
@@ -212,7 +212,7 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													{
 														foreach (Kvm kvm in FirstCommandParam.Items)
 														{
-															if (kvm.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(0).Attribute("param")!.Value))
+															if (kvm.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(0).Attribute("param").Value))
 															{
 																FirstCommandParam.SelectedItem = kvm;
 																break;
@@ -223,7 +223,7 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													{
 														foreach (VideoMixer videoMixer in FirstCommandParam.Items)
 														{
-															if (videoMixer.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(0).Attribute("param")!.Value))
+															if (videoMixer.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(0).Attribute("param").Value))
 															{
 																FirstCommandParam.SelectedItem = videoMixer;
 																break;
@@ -232,19 +232,19 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													}
 													else if (inputPortConfiguration.Elements().ElementAt(0).Value == "SELECT_BQ_CONTACT")
 													{
-														foreach (BQContact BQContact in FirstCommandParam.Items)
+														foreach (BQContact bqContact in FirstCommandParam.Items)
 														{
-															if (BQContact.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(0).Attribute("param")!.Value))
+															if (bqContact.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(0).Attribute("param").Value))
 															{
-																FirstCommandParam.SelectedItem = BQContact;
+																FirstCommandParam.SelectedItem = bqContact;
 																break;
 															}
 														}
 													}
 													else if (inputPortConfiguration.Elements().ElementAt(0).Value == "KVM_IN_OUT")
 													{
-														int inPort = int.Parse(inputPortConfiguration.Elements().ElementAt(0).Attribute("param")!.Value.Split(",")[0]);
-														int outPort = int.Parse(inputPortConfiguration.Elements().ElementAt(0).Attribute("param")!.Value.Split(",")[1]);
+														int inPort = int.Parse(inputPortConfiguration.Elements().ElementAt(0).Attribute("param").Value.Split(",")[0]);
+														int outPort = int.Parse(inputPortConfiguration.Elements().ElementAt(0).Attribute("param").Value.Split(",")[1]);
 
 														// set the in ports
 														foreach (Port port in FirstCommandParam.Items)
@@ -277,11 +277,11 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 										{
 											Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
 
-											foreach (Camera_Control.Enums.Actions eachVal in actions)
+											foreach (Camera_Control.Enums.Actions action in actions)
 											{
-												System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+												System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
-												if (eachVal.ToString() == inputPortConfiguration.Elements().ElementAt(0).Value)
+												if (action.ToString() == inputPortConfiguration.Elements().ElementAt(0).Value)
 												{
 													FirstCommand.SelectedItem = attributes[0].Name;
 
@@ -304,11 +304,11 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 										{
 											Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
 
-											foreach (Camera_Control.Enums.Actions eachVal in actions)
+											foreach (Camera_Control.Enums.Actions action in actions)
 											{
-												System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+												System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
-												if (eachVal.ToString() == inputPortConfiguration.Elements().ElementAt(1).Value)
+												if (action.ToString() == inputPortConfiguration.Elements().ElementAt(1).Value)
 												{
 													SecondCommand.SelectedItem = attributes[0].Name;
 
@@ -316,7 +316,7 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													{
 														foreach (Room room in SecondCommandParam.Items)
 														{
-															if (room.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(1).Attribute("param")!.Value))
+															if (room.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(1).Attribute("param").Value))
 															{
 																SecondCommandParam.SelectedItem = room;
 
@@ -328,7 +328,7 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													{
 														foreach (Camera camera in SecondCommandParam.Items)
 														{
-															if (camera.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(1).Attribute("param")!.Value))
+															if (camera.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(1).Attribute("param").Value))
 															{
 																SecondCommandParam.SelectedItem = camera;
 																break;
@@ -339,7 +339,7 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													{
 														foreach (Kvm kvm in SecondCommandParam.Items)
 														{
-															if (kvm.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(1).Attribute("param")!.Value))
+															if (kvm.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(1).Attribute("param").Value))
 															{
 																SecondCommandParam.SelectedItem = kvm;
 																break;
@@ -348,30 +348,30 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													}
 													else if (inputPortConfiguration.Elements().ElementAt(1).Value == "SELECT_VIDEO_MIXER")
 													{
-														foreach (VideoMixer VideoMixer in SecondCommandParam.Items)
+														foreach (VideoMixer videoMixer in SecondCommandParam.Items)
 														{
-															if (VideoMixer.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(1).Attribute("param")!.Value))
+															if (videoMixer.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(1).Attribute("param").Value))
 															{
-																SecondCommandParam.SelectedItem = VideoMixer;
+																SecondCommandParam.SelectedItem = videoMixer;
 																break;
 															}
 														}
 													}
 													else if (inputPortConfiguration.Elements().ElementAt(1).Value == "SELECT_BQ_CONTACT")
 													{
-														foreach (BQContact BQContact in SecondCommandParam.Items)
+														foreach (BQContact bqContact in SecondCommandParam.Items)
 														{
-															if (BQContact.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(1).Attribute("param")!.Value))
+															if (bqContact.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(1).Attribute("param").Value))
 															{
-																SecondCommandParam.SelectedItem = BQContact;
+																SecondCommandParam.SelectedItem = bqContact;
 																break;
 															}
 														}
 													}
 													else if (inputPortConfiguration.Elements().ElementAt(1).Value == "KVM_IN_OUT")
 													{
-														int inPort = int.Parse(inputPortConfiguration.Elements().ElementAt(1).Attribute("param")!.Value.Split(",")[0]);
-														int outPort = int.Parse(inputPortConfiguration.Elements().ElementAt(1).Attribute("param")!.Value.Split(",")[1]);
+														int inPort = int.Parse(inputPortConfiguration.Elements().ElementAt(1).Attribute("param").Value.Split(",")[0]);
+														int outPort = int.Parse(inputPortConfiguration.Elements().ElementAt(1).Attribute("param").Value.Split(",")[1]);
 
 														// set the in ports
 														foreach (Port port in SecondCommandParam.Items)
@@ -404,11 +404,11 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 										{
 											Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
 
-											foreach (Camera_Control.Enums.Actions eachVal in actions)
+											foreach (Camera_Control.Enums.Actions action in actions)
 											{
-												System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+												System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
-												if (eachVal.ToString() == inputPortConfiguration.Elements().ElementAt(1).Value)
+												if (action.ToString() == inputPortConfiguration.Elements().ElementAt(1).Value)
 												{
 													SecondCommand.SelectedItem = attributes[0].Name;
 
@@ -430,11 +430,11 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 										{
 											Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
 
-											foreach (Camera_Control.Enums.Actions eachVal in actions)
+											foreach (Camera_Control.Enums.Actions action in actions)
 											{
-												System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+												System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
-												if (eachVal.ToString() == inputPortConfiguration.Elements().ElementAt(2).Value)
+												if (action.ToString() == inputPortConfiguration.Elements().ElementAt(2).Value)
 												{
 													ThirdCommand.SelectedItem = attributes[0].Name;
 
@@ -442,7 +442,7 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													{
 														foreach (Room room in ThirdCommandParam.Items)
 														{
-															if (room.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(2).Attribute("param")!.Value))
+															if (room.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(2).Attribute("param").Value))
 															{
 																ThirdCommandParam.SelectedItem = room;
 
@@ -454,7 +454,7 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													{
 														foreach (Camera camera in ThirdCommandParam.Items)
 														{
-															if (camera.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(2).Attribute("param")!.Value))
+															if (camera.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(2).Attribute("param").Value))
 															{
 																ThirdCommandParam.SelectedItem = camera;
 																break;
@@ -465,7 +465,7 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													{
 														foreach (Kvm kvm in ThirdCommandParam.Items)
 														{
-															if (kvm.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(2).Attribute("param")!.Value))
+															if (kvm.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(2).Attribute("param").Value))
 															{
 																ThirdCommandParam.SelectedItem = kvm;
 																break;
@@ -474,30 +474,30 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													}
 													else if (inputPortConfiguration.Elements().ElementAt(2).Value == "SELECT_VIDEO_MIXER")
 													{
-														foreach (VideoMixer VideoMixer in ThirdCommandParam.Items)
+														foreach (VideoMixer videoMixer in ThirdCommandParam.Items)
 														{
-															if (VideoMixer.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(2).Attribute("param")!.Value))
+															if (videoMixer.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(2).Attribute("param").Value))
 															{
-																ThirdCommandParam.SelectedItem = VideoMixer;
+																ThirdCommandParam.SelectedItem = videoMixer;
 																break;
 															}
 														}
 													}
 													else if (inputPortConfiguration.Elements().ElementAt(2).Value == "SELECT_BQ_CONTACT")
 													{
-														foreach (BQContact BQContact in ThirdCommandParam.Items)
+														foreach (BQContact bqContact in ThirdCommandParam.Items)
 														{
-															if (BQContact.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(2).Attribute("param")!.Value))
+															if (bqContact.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(2).Attribute("param").Value))
 															{
-																ThirdCommandParam.SelectedItem = BQContact;
+																ThirdCommandParam.SelectedItem = bqContact;
 																break;
 															}
 														}
 													}
 													else if (inputPortConfiguration.Elements().ElementAt(2).Value == "KVM_IN_OUT")
 													{
-														int inPort = int.Parse(inputPortConfiguration.Elements().ElementAt(2).Attribute("param")!.Value.Split(",")[0]);
-														int outPort = int.Parse(inputPortConfiguration.Elements().ElementAt(2).Attribute("param")!.Value.Split(",")[1]);
+														int inPort = int.Parse(inputPortConfiguration.Elements().ElementAt(2).Attribute("param").Value.Split(",")[0]);
+														int outPort = int.Parse(inputPortConfiguration.Elements().ElementAt(2).Attribute("param").Value.Split(",")[1]);
 
 														// set the in ports
 														foreach (Port port in ThirdCommandParam.Items)
@@ -530,11 +530,11 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 										{
 											Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
 
-											foreach (Camera_Control.Enums.Actions eachVal in actions)
+											foreach (Camera_Control.Enums.Actions action in actions)
 											{
-												System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+												System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
-												if (eachVal.ToString() == inputPortConfiguration.Elements().ElementAt(2).Value)
+												if (action.ToString() == inputPortConfiguration.Elements().ElementAt(2).Value)
 												{
 													ThirdCommand.SelectedItem = attributes[0].Name;
 
@@ -556,11 +556,11 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 										{
 											Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
 
-											foreach (Camera_Control.Enums.Actions eachVal in actions)
+											foreach (Camera_Control.Enums.Actions action in actions)
 											{
-												System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+												System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
-												if (eachVal.ToString() == inputPortConfiguration.Elements().ElementAt(3).Value)
+												if (action.ToString() == inputPortConfiguration.Elements().ElementAt(3).Value)
 												{
 													FourthCommand.SelectedItem = attributes[0].Name;
 
@@ -568,7 +568,7 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													{
 														foreach (Room room in FourthCommandParam.Items)
 														{
-															if (room.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(3).Attribute("param")!.Value))
+															if (room.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(3).Attribute("param").Value))
 															{
 																FourthCommandParam.SelectedItem = room;
 																break;
@@ -579,7 +579,7 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													{
 														foreach (Camera camera in FourthCommandParam.Items)
 														{
-															if (camera.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(3).Attribute("param")!.Value))
+															if (camera.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(3).Attribute("param").Value))
 															{
 																FourthCommandParam.SelectedItem = camera;
 																break;
@@ -590,7 +590,7 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													{
 														foreach (Kvm kvm in FourthCommandParam.Items)
 														{
-															if (kvm.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(3).Attribute("param")!.Value))
+															if (kvm.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(3).Attribute("param").Value))
 															{
 																FourthCommandParam.SelectedItem = kvm;
 																break;
@@ -601,7 +601,7 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													{
 														foreach (VideoMixer videoMixer in FourthCommandParam.Items)
 														{
-															if (videoMixer.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(3).Attribute("param")!.Value))
+															if (videoMixer.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(3).Attribute("param").Value))
 															{
 																FourthCommandParam.SelectedItem = videoMixer;
 																break;
@@ -610,19 +610,19 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 													}
 													else if (inputPortConfiguration.Elements().ElementAt(3).Value == "SELECT_BQ_CONTACT")
 													{
-														foreach (BQContact BQContact in FourthCommandParam.Items)
+														foreach (BQContact bqContact in FourthCommandParam.Items)
 														{
-															if (BQContact.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(3).Attribute("param")!.Value))
+															if (bqContact.Id == int.Parse(inputPortConfiguration.Elements().ElementAt(3).Attribute("param").Value))
 															{
-																FourthCommandParam.SelectedItem = BQContact;
+																FourthCommandParam.SelectedItem = bqContact;
 																break;
 															}
 														}
 													}
 													else if (inputPortConfiguration.Elements().ElementAt(3).Value == "KVM_IN_OUT")
 													{
-														int inPort = int.Parse(inputPortConfiguration.Elements().ElementAt(3).Attribute("param")!.Value.Split(",")[0]);
-														int outPort = int.Parse(inputPortConfiguration.Elements().ElementAt(3).Attribute("param")!.Value.Split(",")[1]);
+														int inPort = int.Parse(inputPortConfiguration.Elements().ElementAt(3).Attribute("param").Value.Split(",")[0]);
+														int outPort = int.Parse(inputPortConfiguration.Elements().ElementAt(3).Attribute("param").Value.Split(",")[1]);
 
 														// set the in ports
 														foreach (Port port in FourthCommandParam.Items)
@@ -655,11 +655,11 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 										{
 											Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
 
-											foreach (Camera_Control.Enums.Actions eachVal in actions)
+											foreach (Camera_Control.Enums.Actions action in actions)
 											{
-												System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+												System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
-												if (eachVal.ToString() == inputPortConfiguration.Elements().ElementAt(3).Value)
+												if (action.ToString() == inputPortConfiguration.Elements().ElementAt(3).Value)
 												{
 													FourthCommand.SelectedItem = attributes[0].Name;
 
@@ -830,22 +830,22 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 				if (FirstCommand.SelectedItem.ToString() == "KVM IN/OUT" && FirstCommandParam.SelectedItem != null && FirstCommandParam2.SelectedItem != null)
 				{
 					Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
-					XElement inputPortConfiguration = null;
+					XElement actionXml = null;
 
-					foreach (Camera_Control.Enums.Actions eachVal in actions)
+					foreach (Camera_Control.Enums.Actions action in actions)
 					{
-						System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+						System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
 						if (attributes[0].Name == FirstCommand.SelectedItem.ToString())
 						{
-							inputPortConfiguration = new XElement("BQContactAction", eachVal);
+							actionXml = new XElement("BQContactAction", action);
 						}
 					}
 
-					inputPortConfiguration.Add(
+					actionXml.Add(
 						new XAttribute("param", ((Port)FirstCommandParam.SelectedItem).Number.ToString() + "," + ((Port)FirstCommandParam2.SelectedItem).Number.ToString()));
 					
-					key.Add(inputPortConfiguration);
+					key.Add(actionXml);
 				}
 				else if (FirstCommand.SelectedItem.ToString() == "SELECT ROOM" || FirstCommand.SelectedItem.ToString() == "SELECT CAMERA"
 					|| FirstCommand.SelectedItem.ToString() == "SELECT KVM" || FirstCommand.SelectedItem.ToString() == "SELECT VIDEO MIXER"
@@ -854,50 +854,50 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 					if (FirstCommandParam.SelectedItem != null)
 					{
 						Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
-						XElement inputPortConfiguration = null;
+						XElement actionXml = null;
 
-						foreach (Camera_Control.Enums.Actions eachVal in actions)
+						foreach (Camera_Control.Enums.Actions action in actions)
 						{
-							System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+							System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
 							if (attributes[0].Name == FirstCommand.SelectedItem.ToString())
 							{
-								inputPortConfiguration = new XElement("BQContactAction", eachVal);
+								actionXml = new XElement("BQContactAction", action);
 							}
 						}
 
 						if (FirstCommand.SelectedItem.ToString() == "SELECT ROOM")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((Room)FirstCommandParam.SelectedItem).Id)
 								);
 						}
 						else if (FirstCommand.SelectedItem.ToString() == "SELECT CAMERA")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((Camera)FirstCommandParam.SelectedItem).Id)
 								);
 						}
 						else if (FirstCommand.SelectedItem.ToString() == "SELECT KVM")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((Kvm)FirstCommandParam.SelectedItem).Id)
 								);
 						}
 						else if (FirstCommand.SelectedItem.ToString() == "SELECT VIDEO MIXER")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((VideoMixer)FirstCommandParam.SelectedItem).Id)
 								);
 						}
 						else if (FirstCommand.SelectedItem.ToString() == "SELECT BQ CONTACT")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((BQContact)FirstCommandParam.SelectedItem).Id)
 								);
 						}
 
-						key.Add(inputPortConfiguration);
+						key.Add(actionXml);
 
 					}
 					else
@@ -915,19 +915,19 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 					&& FirstCommand.SelectedItem.ToString() != "SELECT BQ CONTACT" && FirstCommand.SelectedItem.ToString() != "KVM IN/OUT")
 				{
 					Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
-					XElement inputPortConfiguration = null;
+					XElement actionXml = null;
 
-					foreach (Camera_Control.Enums.Actions eachVal in actions)
+					foreach (Camera_Control.Enums.Actions action in actions)
 					{
-						System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+						System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
 						if (attributes[0].Name == FirstCommand.SelectedItem.ToString())
 						{
-							inputPortConfiguration = new XElement("BQContactAction", eachVal);
+							actionXml = new XElement("BQContactAction", action);
 						}
 					}
 
-					key.Add(inputPortConfiguration);
+					key.Add(actionXml);
 				}
 				else
 				{
@@ -954,22 +954,22 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 				if (SecondCommand.SelectedItem.ToString() == "KVM IN/OUT" && SecondCommandParam.SelectedItem != null && SecondCommandParam2.SelectedItem != null)
 				{
 					Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
-					XElement inputPortConfiguration = null;
+					XElement actionXml = null;
 
-					foreach (Camera_Control.Enums.Actions eachVal in actions)
+					foreach (Camera_Control.Enums.Actions action in actions)
 					{
-						System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+						System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
 						if (attributes[0].Name == SecondCommand.SelectedItem.ToString())
 						{
-							inputPortConfiguration = new XElement("BQContactAction", eachVal);
+							actionXml = new XElement("BQContactAction", action);
 						}
 					}
 
-					inputPortConfiguration.Add(
+					actionXml.Add(
 						new XAttribute("param", ((Port)SecondCommandParam.SelectedItem).Number.ToString() + "," + ((Port)SecondCommandParam2.SelectedItem).Number.ToString()));
 
-					key.Add(inputPortConfiguration);
+					key.Add(actionXml);
 				}
 				else if (SecondCommand.SelectedItem.ToString() == "SELECT ROOM" || SecondCommand.SelectedItem.ToString() == "SELECT CAMERA"
 					|| SecondCommand.SelectedItem.ToString() == "SELECT KVM" || SecondCommand.SelectedItem.ToString() == "SELECT VIDEO MIXER"
@@ -978,50 +978,50 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 					if (SecondCommandParam.SelectedItem != null)
 					{
 						Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
-						XElement inputPortConfiguration = null;
+						XElement actionXml = null;
 
-						foreach (Camera_Control.Enums.Actions eachVal in actions)
+						foreach (Camera_Control.Enums.Actions action in actions)
 						{
-							System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+							System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
 							if (attributes[0].Name == SecondCommand.SelectedItem.ToString())
 							{
-								inputPortConfiguration = new XElement("BQContactAction", eachVal);
+								actionXml = new XElement("BQContactAction", action);
 							}
 						}
 
 						if (SecondCommand.SelectedItem.ToString() == "SELECT ROOM")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((Room)SecondCommandParam.SelectedItem).Id)
 								);
 						}
 						else if (SecondCommand.SelectedItem.ToString() == "SELECT CAMERA")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((Camera)SecondCommandParam.SelectedItem).Id)
 								);
 						}
 						else if (SecondCommand.SelectedItem.ToString() == "SELECT KVM")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((Kvm)SecondCommandParam.SelectedItem).Id)
 								);
 						}
 						else if (SecondCommand.SelectedItem.ToString() == "SELECT VIDEO MIXER")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((VideoMixer)SecondCommandParam.SelectedItem).Id)
 								);
 						}
 						else if (SecondCommand.SelectedItem.ToString() == "SELECT BQ CONTACT")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((BQContact)SecondCommandParam.SelectedItem).Id)
 								);
 						}
 
-						key.Add(inputPortConfiguration);
+						key.Add(actionXml);
 					}
 					else
 					{
@@ -1038,19 +1038,19 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 					&& SecondCommand.SelectedItem.ToString() != "SELECT BQ CONTACT" && SecondCommand.SelectedItem.ToString() != "KVM IN/OUT")
 				{
 					Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
-					XElement inputPortConfiguration = null;
+					XElement actionXml = null;
 					
-					foreach (Camera_Control.Enums.Actions eachVal in actions)
+					foreach (Camera_Control.Enums.Actions action in actions)
 					{
-						System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+						System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
 						if (attributes[0].Name == SecondCommand.SelectedItem.ToString())
 						{
-							inputPortConfiguration = new XElement("BQContactAction", eachVal);
+							actionXml = new XElement("BQContactAction", action);
 						}
 					}
 
-					key.Add(inputPortConfiguration);
+					key.Add(actionXml);
 				}
 				else
 				{
@@ -1068,22 +1068,22 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 				if (ThirdCommand.SelectedItem.ToString() == "KVM IN/OUT" && ThirdCommandParam.SelectedItem != null && ThirdCommandParam2.SelectedItem != null)
 				{
 					Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
-					XElement inputPortConfiguration = null;
+					XElement actionXml = null;
 
-					foreach (Camera_Control.Enums.Actions eachVal in actions)
+					foreach (Camera_Control.Enums.Actions action in actions)
 					{
-						System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+						System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
 						if (attributes[0].Name == ThirdCommand.SelectedItem.ToString())
 						{
-							inputPortConfiguration = new XElement("BQContactAction", eachVal);
+							actionXml = new XElement("BQContactAction", action);
 						}
 					}
 
-					inputPortConfiguration.Add(
+					actionXml.Add(
 						new XAttribute("param", ((Port)ThirdCommandParam.SelectedItem).Number.ToString() + "," + ((Port)ThirdCommandParam2.SelectedItem).Number.ToString()));
 
-					key.Add(inputPortConfiguration);
+					key.Add(actionXml);
 				}
 				else if (ThirdCommand.SelectedItem.ToString() == "SELECT ROOM" || ThirdCommand.SelectedItem.ToString() == "SELECT CAMERA"
 					|| ThirdCommand.SelectedItem.ToString() == "SELECT KVM" || ThirdCommand.SelectedItem.ToString() == "SELECT VIDEO MIXER"
@@ -1092,50 +1092,50 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 					if (ThirdCommandParam.SelectedItem != null)
 					{
 						Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
-						XElement inputPortConfiguration = null;
+						XElement actionXml = null;
 						
-						foreach (Camera_Control.Enums.Actions eachVal in actions)
+						foreach (Camera_Control.Enums.Actions action in actions)
 						{
-							System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+							System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
 							if (attributes[0].Name == ThirdCommand.SelectedItem.ToString())
 							{
-								inputPortConfiguration = new XElement("BQContactAction", eachVal);
+								actionXml = new XElement("BQContactAction", action);
 							}
 						}
 
 						if (ThirdCommand.SelectedItem.ToString() == "SELECT ROOM")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((Room)ThirdCommandParam.SelectedItem).Id)
 								);
 						}
 						else if (ThirdCommand.SelectedItem.ToString() == "SELECT CAMERA")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((Camera)ThirdCommandParam.SelectedItem).Id)
 								);
 						}
 						else if (ThirdCommand.SelectedItem.ToString() == "SELECT KVM")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((Kvm)ThirdCommandParam.SelectedItem).Id)
 								);
 						}
 						else if (ThirdCommand.SelectedItem.ToString() == "SELECT VIDEO MIXER")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((VideoMixer)ThirdCommandParam.SelectedItem).Id)
 								);
 						}
 						else if (ThirdCommand.SelectedItem.ToString() == "SELECT BQ CONTACT")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((BQContact)ThirdCommandParam.SelectedItem).Id)
 								);
 						}
 
-						key.Add(inputPortConfiguration);
+						key.Add(actionXml);
 					}
 					else
 					{
@@ -1152,19 +1152,19 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 					&& ThirdCommand.SelectedItem.ToString() != "SELECT VIDEO MIXER" && ThirdCommand.SelectedItem.ToString() != "KVM IN/OUT")
 				{
 					Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
-					XElement inputPortConfiguration = null;
+					XElement actionXml = null;
 
-					foreach (Camera_Control.Enums.Actions eachVal in actions)
+					foreach (Camera_Control.Enums.Actions action in actions)
 					{
-						System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+						System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
 						if (attributes[0].Name == ThirdCommand.SelectedItem.ToString())
 						{
-							inputPortConfiguration = new XElement("BQContactAction", eachVal);
+							actionXml = new XElement("BQContactAction", action);
 						}
 					}
 
-					key.Add(inputPortConfiguration);
+					key.Add(actionXml);
 				}
 				else
 				{
@@ -1182,22 +1182,22 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 				if (FourthCommand.SelectedItem.ToString() == "KVM IN/OUT" && FourthCommandParam.SelectedItem != null && FourthCommandParam2.SelectedItem != null)
 				{
 					Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
-					XElement inputPortConfiguration = null;
+					XElement actionXml = null;
 
-					foreach (Camera_Control.Enums.Actions eachVal in actions)
+					foreach (Camera_Control.Enums.Actions action in actions)
 					{
-						System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+						System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
 						if (attributes[0].Name == FourthCommand.SelectedItem.ToString())
 						{
-							inputPortConfiguration = new XElement("BQContactAction", eachVal);
+							actionXml = new XElement("BQContactAction", action);
 						}
 					}
 
-					inputPortConfiguration.Add(
+					actionXml.Add(
 						new XAttribute("param", ((Port)FourthCommandParam.SelectedItem).Number.ToString() + "," + ((Port)FourthCommandParam2.SelectedItem).Number.ToString()));
 
-					key.Add(inputPortConfiguration);
+					key.Add(actionXml);
 				}
 				else if (FourthCommand.SelectedItem.ToString() == "SELECT ROOM" || FourthCommand.SelectedItem.ToString() == "SELECT CAMERA"
 					|| FourthCommand.SelectedItem.ToString() == "SELECT KVM" || FourthCommand.SelectedItem.ToString() == "SELECT VIDEO MIXER"
@@ -1206,49 +1206,49 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 					if (FourthCommandParam.SelectedItem != null)
 					{
 						Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
-						XElement inputPortConfiguration = null;
+						XElement actionXml = null;
 
-						foreach (Camera_Control.Enums.Actions eachVal in actions)
+						foreach (Camera_Control.Enums.Actions action in actions)
 						{
-							System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+							System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 							if (attributes[0].Name == FourthCommand.SelectedItem.ToString())
 							{
-								inputPortConfiguration = new XElement("BQContactAction", eachVal);
+								actionXml = new XElement("BQContactAction", action);
 							}
 						}
 
 						if (FourthCommand.SelectedItem.ToString() == "SELECT ROOM")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((Room)FourthCommandParam.SelectedItem).Id)
 								);
 						}
 						else if (FourthCommand.SelectedItem.ToString() == "SELECT CAMERA")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((Camera)FourthCommandParam.SelectedItem).Id)
 								);
 						}
 						else if (FourthCommand.SelectedItem.ToString() == "SELECT KVM")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((Kvm)FourthCommandParam.SelectedItem).Id)
 								);
 						}
 						else if (FourthCommand.SelectedItem.ToString() == "SELECT VIDEO MIXER")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((VideoMixer)FourthCommandParam.SelectedItem).Id)
 								);
 						}
 						else if (FourthCommand.SelectedItem.ToString() == "SELECT BQ CONTACT")
 						{
-							inputPortConfiguration.Add(
+							actionXml.Add(
 								new XAttribute("param", ((BQContact)FourthCommandParam.SelectedItem).Id)
 								);
 						}
 
-						key.Add(inputPortConfiguration);
+						key.Add(actionXml);
 					}
 					else
 					{
@@ -1265,19 +1265,19 @@ namespace Camera_Control.BQC_BTM.BQContacts.BQContactsActions
 					&& FourthCommand.SelectedItem.ToString() != "SELECT VIDEO MIXER" && FourthCommand.SelectedItem.ToString() != "KVM IN/OUT")
 				{
 					Camera_Control.Enums.Actions[] actions = (Camera_Control.Enums.Actions[])Enum.GetValues(typeof(Camera_Control.Enums.Actions));
-					XElement inputPortConfiguration = null;
+					XElement actionXml = null;
 					
-					foreach (Camera_Control.Enums.Actions eachVal in actions)
+					foreach (Camera_Control.Enums.Actions action in actions)
 					{
-						System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = eachVal.GetType().GetField(eachVal.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
+						System.ComponentModel.DataAnnotations.DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false) as System.ComponentModel.DataAnnotations.DisplayAttribute[];
 
 						if (attributes[0].Name == FourthCommand.SelectedItem.ToString())
 						{
-							inputPortConfiguration = new XElement("BQContactAction", eachVal);
+							actionXml = new XElement("BQContactAction", action);
 						}
 					}
 
-					key.Add(inputPortConfiguration);
+					key.Add(actionXml);
 				}
 				else
 				{

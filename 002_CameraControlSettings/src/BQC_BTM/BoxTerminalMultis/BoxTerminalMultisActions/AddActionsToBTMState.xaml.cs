@@ -25,26 +25,21 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
         {
             log.Info("User started to configure actions for a BTM (ID: " + BTM.Id + ").");
             kvm_ins.Clear();
-            int NoIn = 0;
-            //Ir buscar o no de entradas.
-            //Ir buscar o no de saidas.
-            //guarda-se o no de entradas e saidas do kvm
-
-            int NoOut = 0;
-            //ler outputs
-            //guardar num de saidas
+            // get number of ports of the kvm's
+            int maxNumberInPorts = 0;
+            int maxNumberOutPorts = 0;
             if (File.Exists(App.settings_file_path))
             {
                 var kvmSettingsEle = XDocument.Load(App.settings_file_path).Element("cameracontrolsettings").Element("kvmSettings").Elements();
                 foreach (XElement kvm in kvmSettingsEle)
                 {
-                    if (Int32.Parse(kvm.Element("KVMPortsIn").Value) > NoIn)
+                    if (Int32.Parse(kvm.Element("KVMPortsIn").Value) > maxNumberInPorts)
                     {
-                        NoIn = Int32.Parse(kvm.Element("KVMPortsIn").Value);
+                        maxNumberInPorts = Int32.Parse(kvm.Element("KVMPortsIn").Value);
                     }
-                    if (Int32.Parse(kvm.Element("KVMPortsOut").Value) > NoOut)
+                    if (Int32.Parse(kvm.Element("KVMPortsOut").Value) > maxNumberOutPorts)
                     {
-                        NoOut = Int32.Parse(kvm.Element("KVMPortsOut").Value);
+                        maxNumberOutPorts = Int32.Parse(kvm.Element("KVMPortsOut").Value);
                     }
 
                 }
@@ -57,7 +52,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
             }
 
 
-            for (int index = 1001; index <= NoIn + 1000; index++)
+            for (int index = 1001; index <= maxNumberInPorts + 1000; index++)
             {
                 kvm_ins.Add(new Port(index));
             }
@@ -210,10 +205,10 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                                             }
                                             else if (actionsXML.Elements().ElementAt(0).Value == "KVM_IN_OUT")
                                             {
-                                                int no = Int32.Parse(actionsXML.Elements().ElementAt(0).Attribute("param").Value.Split(',')[0]);
+                                                int inPort = Int32.Parse(actionsXML.Elements().ElementAt(0).Attribute("param").Value.Split(',')[0]);
                                                 foreach (Port port in FirstCommandParam.Items)
                                                 {
-                                                    if (port.Number == no)
+                                                    if (port.Number == inPort)
                                                     {
                                                         FirstCommandParam.SelectedItem = port;
                                                         break;
@@ -312,12 +307,12 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                                             }
                                             else if (actionsXML.Elements().ElementAt(1).Value == "KVM_IN_OUT")
                                             {
-                                                int no = Int32.Parse(actionsXML.Elements().ElementAt(1).Attribute("param").Value.Split(',')[0]);
+                                                int inPort = Int32.Parse(actionsXML.Elements().ElementAt(1).Attribute("param").Value.Split(',')[0]);
                                                 foreach (Port port in SecondCommandParam.Items)
                                                 {
-                                                    if (port.Number == no)
+                                                    if (port.Number == inPort)
                                                     {
-                                                        (SecondCommandParam.SelectedItem) = port;
+                                                        SecondCommandParam.SelectedItem = port;
                                                         break;
                                                     }
                                                 }
@@ -416,10 +411,10 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                                             }
                                             else if (actionsXML.Elements().ElementAt(2).Value == "KVM_IN_OUT")
                                             {
-                                                int no = Int32.Parse(actionsXML.Elements().ElementAt(2).Attribute("param").Value.Split(',')[0]);
+                                                int inPort = Int32.Parse(actionsXML.Elements().ElementAt(2).Attribute("param").Value.Split(',')[0]);
                                                 foreach (Port port in ThirdCommandParam.Items)
                                                 {
-                                                    if (port.Number == no)
+                                                    if (port.Number == inPort)
                                                     {
                                                         ThirdCommandParam.SelectedItem = port;
                                                         break;
@@ -518,10 +513,10 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                                             }
                                             else if (actionsXML.Elements().ElementAt(3).Value == "KVM_IN_OUT")
                                             {
-                                                int no = Int32.Parse(actionsXML.Elements().ElementAt(3).Attribute("param").Value.Split(',')[0]);
+                                                int inPort = Int32.Parse(actionsXML.Elements().ElementAt(3).Attribute("param").Value.Split(',')[0]);
                                                 foreach (Port port in FourthCommandParam.Items)
                                                 {
-                                                    if (port.Number == no)
+                                                    if (port.Number == inPort)
                                                     {
                                                         FourthCommandParam.SelectedItem = port;
                                                         break;
@@ -549,7 +544,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                         break;
                     }
                 }
-                log.Info("Finished reading actions associated to a BTM (ID: " + BTM.Id + ")."); ;
+                log.Info("Finished reading actions associated to a BTM (ID: " + BTM.Id + ").");
             }
             else
             {
@@ -576,8 +571,8 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                 log.Info("User choose to clear the actions.");
                 if (File.Exists(App.settings_file_path))
                 {
-                    var Doc = XDocument.Load(App.settings_file_path);
-                    var btmSettings = Doc.Element("cameracontrolsettings").Element("BoxTerminalMultiSettings").Elements();
+                    var doc = XDocument.Load(App.settings_file_path);
+                    var btmSettings = doc.Element("cameracontrolsettings").Element("BoxTerminalMultiSettings").Elements();
                     foreach (XElement btm in btmSettings)
                     {
                         if (Int32.Parse(btm.Attribute("id").Value) == this.BTM.Id)
@@ -592,7 +587,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                             {
                                 btm.Element("BTMDISCONNECTEDActions").RemoveNodes();
                             }
-                            Doc.Save(App.settings_file_path);
+                            doc.Save(App.settings_file_path);
                             log.Info("User cleared " + phase + " actions of a BTM (ID: " + this.BTM.Id + ").");
                             this.ReadKeysActions();
                             Close();
@@ -616,8 +611,8 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
         {
             if (File.Exists(App.settings_file_path))
             {
-                var Doc = XDocument.Load(App.settings_file_path);
-                var btmSettings = Doc.Element("cameracontrolsettings").Element("BoxTerminalMultiSettings").Elements();
+                var doc = XDocument.Load(App.settings_file_path);
+                var btmSettings = doc.Element("cameracontrolsettings").Element("BoxTerminalMultiSettings").Elements();
                 foreach (XElement btm in btmSettings)
                 {
                     if (Int32.Parse(btm.Attribute("id").Value) == this.BTM.Id)
@@ -645,7 +640,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                         {
                             break;
                         }
-                        Doc.Save(App.settings_file_path);
+                        doc.Save(App.settings_file_path);
                         log.Info("User edited an action associated to a BTM (ID: " + this.BTM.Id + ").");
                         Close();
                         break;
@@ -666,9 +661,9 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
             {
                 if (FirstCommand.SelectedItem.ToString() == "KVM IN/OUT" && FirstCommandParam.SelectedItem != null) 
                 {
-                    Enums.Actions[] actions1 = Enum.GetValues<Enums.Actions>();
+                    Enums.Actions[] actions = Enum.GetValues<Enums.Actions>();
                     XElement actionXml = null;
-                    foreach (Enums.Actions action in actions1)
+                    foreach (Enums.Actions action in actions)
                     {
                         DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(DisplayAttribute), false) as DisplayAttribute[];
                         if (attributes[0].Name == FirstCommand.SelectedItem.ToString())
@@ -690,9 +685,9 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
 					{
 						if (FirstCommandParam.SelectedItem != null)
 						{
-							Enums.Actions[] actions1 = Enum.GetValues<Enums.Actions>();
+							Enums.Actions[] actions = Enum.GetValues<Enums.Actions>();
 							XElement actionXml = null;
-							foreach (Enums.Actions action in actions1)
+							foreach (Enums.Actions action in actions)
 							{
 								DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(DisplayAttribute), false) as DisplayAttribute[];
 								if (attributes[0].Name == FirstCommand.SelectedItem.ToString())
@@ -741,9 +736,9 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
 							 FirstCommand.SelectedItem.ToString() != "SELECT BQ CONTACT" &&
 							 FirstCommand.SelectedItem.ToString() != "KVM IN/OUT")
 					{
-						Enums.Actions[] actions1 = Enum.GetValues<Enums.Actions>();
+						Enums.Actions[] actions = Enum.GetValues<Enums.Actions>();
 						XElement actionXml = null;
-						foreach (Enums.Actions action in actions1)
+						foreach (Enums.Actions action in actions)
 						{
 							DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(DisplayAttribute), false) as DisplayAttribute[];
 							if (attributes[0].Name == FirstCommand.SelectedItem.ToString())
@@ -779,9 +774,9 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
             {
                 if (SecondCommand.SelectedItem.ToString() == "KVM IN/OUT" && SecondCommandParam.SelectedItem != null)
                 {
-                    Enums.Actions[] actions1 = Enum.GetValues<Enums.Actions>();
+                    Enums.Actions[] actions = Enum.GetValues<Enums.Actions>();
                     XElement actionXml = null;
-                    foreach (Enums.Actions action in actions1)
+                    foreach (Enums.Actions action in actions)
                     {
                         DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(DisplayAttribute), false) as DisplayAttribute[];
                         if (attributes[0].Name == SecondCommand.SelectedItem.ToString())
@@ -803,9 +798,9 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
 					{
 						if (SecondCommandParam.SelectedItem != null)
 						{
-							Enums.Actions[] actions1 = Enum.GetValues<Enums.Actions>();
+							Enums.Actions[] actions = Enum.GetValues<Enums.Actions>();
 							XElement actionXml = null;
-							foreach (Enums.Actions action in actions1)
+							foreach (Enums.Actions action in actions)
 							{
 								DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(DisplayAttribute), false) as DisplayAttribute[];
 								if (attributes[0].Name == SecondCommand.SelectedItem.ToString())
@@ -854,9 +849,9 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
 							 SecondCommand.SelectedItem.ToString() != "SELECT BQ CONTACT" &&
 							 SecondCommand.SelectedItem.ToString() != "KVM IN/OUT")
 					{
-						Enums.Actions[] actions1 = Enum.GetValues<Enums.Actions>();
+						Enums.Actions[] actions = Enum.GetValues<Enums.Actions>();
 						XElement actionXml = null;
-						foreach (Enums.Actions action in actions1)
+						foreach (Enums.Actions action in actions)
 						{
 							DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(DisplayAttribute), false) as DisplayAttribute[];
 							if (attributes[0].Name == SecondCommand.SelectedItem.ToString())
@@ -884,9 +879,9 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
             {
                 if (ThirdCommand.SelectedItem.ToString() == "KVM IN/OUT" && ThirdCommandParam.SelectedItem != null)
                 {
-                    Enums.Actions[] actions1 = Enum.GetValues<Enums.Actions>();
+                    Enums.Actions[] actions = Enum.GetValues<Enums.Actions>();
                     XElement actionXml = null;
-                    foreach (Enums.Actions action in actions1)
+                    foreach (Enums.Actions action in actions)
                     {
                         DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(DisplayAttribute), false) as DisplayAttribute[];
                         if (attributes[0].Name == ThirdCommand.SelectedItem.ToString())
@@ -908,9 +903,9 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                     {
                         if (ThirdCommandParam.SelectedItem != null)
                         {
-                            Enums.Actions[] actions1 = Enum.GetValues<Enums.Actions>();
+                            Enums.Actions[] actions = Enum.GetValues<Enums.Actions>();
                             XElement actionXml = null;
-                            foreach (Enums.Actions action in actions1)
+                            foreach (Enums.Actions action in actions)
                             {
                                 DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(DisplayAttribute), false) as DisplayAttribute[];
                                 if (attributes[0].Name == ThirdCommand.SelectedItem.ToString())
@@ -959,9 +954,9 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                              ThirdCommand.SelectedItem.ToString() != "SELECT VIDEO MIXER" &&
                              ThirdCommand.SelectedItem.ToString() != "KVM IN/OUT")
                     {
-                        Enums.Actions[] actions1 = Enum.GetValues<Enums.Actions>();
+                        Enums.Actions[] actions = Enum.GetValues<Enums.Actions>();
                         XElement actionXml = null;
-                        foreach (Enums.Actions action in actions1)
+                        foreach (Enums.Actions action in actions)
                         {
                             DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(DisplayAttribute), false) as DisplayAttribute[];
                             if (attributes[0].Name == ThirdCommand.SelectedItem.ToString())
@@ -989,9 +984,9 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
             {
                 if (FourthCommand.SelectedItem.ToString() == "KVM IN/OUT" && FourthCommandParam.SelectedItem != null)
                 {
-                    Enums.Actions[] actions1 = Enum.GetValues<Enums.Actions>();
+                    Enums.Actions[] actions = Enum.GetValues<Enums.Actions>();
                     XElement actionXml = null;
-                    foreach (Enums.Actions action in actions1)
+                    foreach (Enums.Actions action in actions)
                     {
                         DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(DisplayAttribute), false) as DisplayAttribute[];
                         if (attributes[0].Name == FourthCommand.SelectedItem.ToString())
@@ -1013,9 +1008,9 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                     {
                         if (FourthCommandParam.SelectedItem != null)
                         {
-                            Enums.Actions[] actions1 = Enum.GetValues<Enums.Actions>();
+                            Enums.Actions[] actions = Enum.GetValues<Enums.Actions>();
                             XElement actionXml = null;
-                            foreach (Enums.Actions action in actions1)
+                            foreach (Enums.Actions action in actions)
                             {
                                 DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(DisplayAttribute), false) as DisplayAttribute[];
                                 if (attributes[0].Name == FourthCommand.SelectedItem.ToString())
@@ -1064,9 +1059,9 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis.BoxTerminalMultisActions
                              FourthCommand.SelectedItem.ToString() != "SELECT VIDEO MIXER" &&
                              FourthCommand.SelectedItem.ToString() != "KVM IN/OUT")
                     {
-                        Enums.Actions[] actions1 = Enum.GetValues<Enums.Actions>();
+                        Enums.Actions[] actions = Enum.GetValues<Enums.Actions>();
                         XElement actionXml = null;
-                        foreach (Enums.Actions action in actions1)
+                        foreach (Enums.Actions action in actions)
                         {
                             DisplayAttribute[] attributes = action.GetType().GetField(action.ToString()).GetCustomAttributes(typeof(DisplayAttribute), false) as DisplayAttribute[];
                             if (attributes[0].Name == FourthCommand.SelectedItem.ToString())
