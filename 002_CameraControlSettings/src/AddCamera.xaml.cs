@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Resources;
 using System.Windows;
 using System.Xml.Linq;
@@ -55,10 +56,10 @@ namespace Camera_Control
 
             int maxId = 0;
 
-            // Find last id of the created cameras
+            // Find the highest id of the created cameras
             foreach (XElement el in document.Element("cameracontrolsettings").Element("cameraSettings").Elements())
             {
-                maxId = int.Parse(el.Attribute("id").Value);
+                maxId = Math.Max(maxId, int.Parse(el.Attribute("id").Value));
             }
 
             if (IsDigitsOnly(CameraNumber.Text))
@@ -157,7 +158,7 @@ namespace Camera_Control
 
             foreach (String str in splitValues)
             {
-                if (!byte.TryParse(str, out tempForParsing))
+                if (!byte.TryParse(str, NumberStyles.None, CultureInfo.InvariantCulture, out tempForParsing))
                     return false;
             }
 

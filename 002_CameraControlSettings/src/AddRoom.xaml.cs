@@ -56,7 +56,7 @@ namespace Camera_Control {
             int id = 0;
 
             foreach (var room in rooms) {
-                id = int.Parse(room.Attribute("id").Value);
+                id = Math.Max(id, int.Parse(room.Attribute("id").Value));
             }
 
             if (!IsDigitsOnly(RoomNumber.Text)) {

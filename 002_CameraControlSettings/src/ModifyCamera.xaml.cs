@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Linq;
 using System.Resources;
 using System.Windows;
@@ -246,7 +247,7 @@ namespace Camera_Control
 
             foreach (String str in splitValues)
             {
-                if (!byte.TryParse(str, out tempForParsing))
+                if (!byte.TryParse(str, NumberStyles.None, CultureInfo.InvariantCulture, out tempForParsing))
                     return false;
             }
 

@@ -3,6 +3,7 @@ using System;
 using System.Windows;
 using System.Xml.Linq;
 using System.IO;
+using System.Globalization;
 
 namespace Camera_Control_Client
 {
@@ -119,7 +120,7 @@ namespace Camera_Control_Client
             byte tempForParsing;
             foreach (string value in splitValues)
             {
-                if (!byte.TryParse(value, out tempForParsing))
+                if (!byte.TryParse(value, NumberStyles.None, CultureInfo.InvariantCulture, out tempForParsing))
                 {
                     return false;
                 }

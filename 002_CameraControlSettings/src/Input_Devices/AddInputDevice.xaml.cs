@@ -56,10 +56,10 @@ namespace Camera_Control.Input_Devices
 
             int maxId = 0;
 
-            // Find last id of the created Input Devices
+            // Find the highest id of the created Input Devices
             foreach (XElement el in document.Element("cameracontrolsettings").Element("inputDeviceSettings").Elements())
             {
-                maxId = int.Parse(el.Attribute("id").Value);
+                maxId = Math.Max(maxId, int.Parse(el.Attribute("id").Value));
             }
 
             // Create the XML to be added

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Linq;
 using System.Resources;
 using System.Windows;
@@ -455,7 +456,7 @@ namespace Camera_Control.Rooms
 
             byte tempForParsing;
 
-            return splitValues.All(r => byte.TryParse(r, out tempForParsing));
+            return splitValues.All(r => byte.TryParse(r, NumberStyles.None, CultureInfo.InvariantCulture, out tempForParsing));
         }
 
         private void FirstCommand_SelectionChanged(object sender, SelectionChangedEventArgs e)

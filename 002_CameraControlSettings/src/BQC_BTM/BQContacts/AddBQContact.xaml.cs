@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Globalization;
 using System.Resources;
 using System.Windows;
 using System.Xml.Linq;
@@ -54,7 +56,7 @@ namespace Camera_Control.BQC_BTM.BQContacts
 
                 foreach (XElement bqcElement in xmlDoc.Element("cameracontrolsettings").Element("BQContactSettings").Elements())
                 {
-                    highestId = int.Parse(bqcElement.Attribute("id").Value);
+                    highestId = Math.Max(highestId, int.Parse(bqcElement.Attribute("id").Value));
                 }
 
                 if (IsDigitsOnly(BQContactNumber.Text))
@@ -179,7 +181,7 @@ namespace Camera_Control.BQC_BTM.BQContacts
             byte tempForParsing;
 
             foreach (string splitValue in splitValues)
-                if (!byte.TryParse(splitValue, out tempForParsing))
+                if (!byte.TryParse(splitValue, NumberStyles.None, CultureInfo.InvariantCulture, out tempForParsing))
                     return false;
 
             return true;

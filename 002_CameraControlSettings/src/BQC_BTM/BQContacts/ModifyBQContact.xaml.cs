@@ -1,6 +1,7 @@
 using Camera_Control_Common;
 using System;
 using System.IO;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Windows;
@@ -111,7 +112,7 @@ namespace Camera_Control.BQC_BTM.BQContacts
 
             byte tempForParsing;
 
-            return splitValues.All(r => byte.TryParse(r, out tempForParsing));
+            return splitValues.All(r => byte.TryParse(r, NumberStyles.None, CultureInfo.InvariantCulture, out tempForParsing));
         }
 
 

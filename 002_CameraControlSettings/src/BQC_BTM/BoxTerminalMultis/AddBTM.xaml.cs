@@ -5,6 +5,7 @@ using System.Linq;
 using System.Resources;
 using System.Windows;
 using System.IO;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace Camera_Control.BQC_BTM.BoxTerminalMultis
@@ -47,7 +48,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis
                 .Elements();
             foreach (XElement setting in settings)
             {
-                idMax = int.Parse(setting.Attribute("id").Value);
+                idMax = Math.Max(idMax, int.Parse(setting.Attribute("id").Value));
             }
 
             if (IsDigitsOnly(BTMNumber.Text))
@@ -124,7 +125,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis
 
             byte tempForParsing;
 
-            return splitValues.All(r => byte.TryParse(r, out tempForParsing));
+            return splitValues.All(r => byte.TryParse(r, NumberStyles.None, CultureInfo.InvariantCulture, out tempForParsing));
         }
     }
 }

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Resources;
 using System.Windows;
 using System.IO;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace Camera_Control.BQC_BTM.BoxTerminalMultis
@@ -116,7 +117,7 @@ namespace Camera_Control.BQC_BTM.BoxTerminalMultis
 
             byte tempForParsing;
 
-            return splitValues.All(r => byte.TryParse(r, out tempForParsing));
+            return splitValues.All(r => byte.TryParse(r, NumberStyles.None, CultureInfo.InvariantCulture, out tempForParsing));
         }
 
         private void ButtonDelete_Click(object sender, RoutedEventArgs e)

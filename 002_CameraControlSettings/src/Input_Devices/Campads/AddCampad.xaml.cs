@@ -68,13 +68,13 @@ namespace Camera_Control.Input_Devices.Campads
             var cameracontrolsettingsEl = xmlDoc.Element("cameracontrolsettings"); //selects camera settings
             var campadSettingsEl = cameracontrolsettingsEl.Element("campadSettings"); //selects campad settings
 
-            int lastId = 0; //used to store the last campad id from the settings file
+            int lastId = 0; //used to store the highest campad id from the settings file
 
-            //Campad ids in the settings file are always in ascending order, so the last campad has the higher id.
+            //The new campad takes the id after the highest one in the settings file.
             //Will never find any element the first time save.
             foreach (var ca in campadSettingsEl.Elements())
             {
-                lastId = Int32.Parse(ca.Attribute("id").Value);
+                lastId = Math.Max(lastId, Int32.Parse(ca.Attribute("id").Value));
             }
 
             if (IsDigitsOnly(this.CampadNumber.Text))

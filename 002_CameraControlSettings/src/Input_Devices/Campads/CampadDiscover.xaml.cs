@@ -104,11 +104,15 @@ namespace Camera_Control.Input_Devices.Campads
         {
             source.Cancel();
 
-            foreach (var currHandle in handleDev)
-            {     
-                IOWarrior.Functions.IowKitCancelIo(currHandle, (uint)IOW_PIPE.SPECIAL_MODE);
-                IOWarrior.Functions.IowKitCloseDevice(currHandle);
-            }
+            // The reading tasks use the handles until they end: close them after that
+            Task.WhenAll(tasks).ContinueWith(_ =>
+            {
+                foreach (var currHandle in handleDev)
+                {     
+                    IOWarrior.Functions.IowKitCancelIo(currHandle, (uint)IOW_PIPE.SPECIAL_MODE);
+                    IOWarrior.Functions.IowKitCloseDevice(currHandle);
+                }
+            });
         }
 
         private void checkExistingVirtualCampads()

@@ -79,12 +79,12 @@ namespace Camera_Control.Input_Devices.Joysticks
             var cameracontrolsettingsEl = xmlDoc.Element("cameracontrolsettings"); //selects camera settings
             var joystickSettingsEl = cameracontrolsettingsEl.Element("joystickSettings"); //selects joystick settings
 
-            int lastId = 0; //used to store the last joystick id from the settings file
+            int lastId = 0; //used to store the highest joystick id from the settings file
 
-            //Joystick ids in the settings file are always in ascending order, so the last joystick has the higher id.
+            //The new joystick takes the id after the highest one in the settings file.
             foreach (var jo in joystickSettingsEl.Elements())
             {
-                lastId = Int32.Parse(jo.Attribute("id").Value);
+                lastId = Math.Max(lastId, Int32.Parse(jo.Attribute("id").Value));
             }
 
             if (IsDigitsOnly(this.JoystickNumber.Text))

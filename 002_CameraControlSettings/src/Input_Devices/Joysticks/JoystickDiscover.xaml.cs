@@ -20,6 +20,7 @@ namespace Camera_Control.Input_Devices.Joysticks
         private CancellationToken token;
         private InputDevicesConfiguration idc;
         private ResourceManager resourceManager;
+        private DirectInput directInput;
         public JoystickDiscover(InputDevicesConfiguration idc)
 		{
 			InitializeComponent();
@@ -27,7 +28,7 @@ namespace Camera_Control.Input_Devices.Joysticks
 		    resourceManager = Camera_Control.Resources.Resources.ResourceManager;
             this.idc = idc;
             this.Closing += new System.ComponentModel.CancelEventHandler(StopThread);
-		    var directInput = new DirectInput();
+		    directInput = new DirectInput();
 
             token = source.Token;
 
@@ -82,6 +83,9 @@ namespace Camera_Control.Input_Devices.Joysticks
         private void StopThread(object sender, System.ComponentModel.CancelEventArgs e)
         {
             source.Cancel();
+
+            // Each joystick is released by its reading task; DirectInput once they have all ended
+            Task.WhenAll(tasks).ContinueWith(_ => directInput.Dispose());
         }
 		private void UpdateJoystick(Joystick joystick)
         {
@@ -119,6 +123,8 @@ namespace Camera_Control.Input_Devices.Joysticks
                 previousState = state;
                 Thread.Sleep(100);
             }
+
+            joystick.Dispose();
         }
         private void SelectJoystickFromList(int position)
         {

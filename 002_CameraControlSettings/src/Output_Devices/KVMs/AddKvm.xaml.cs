@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
 using System.IO;
+using System.Globalization;
 using NLog;
 using System.Resources;
 
@@ -52,10 +53,10 @@ namespace Camera_Control.Output_Devices.KVMs
 
             int maxId = 0;
 
-            // Find last id of the created kvms
+            // Find the highest id of the created kvms
             foreach (XElement el in document.Element("cameracontrolsettings").Element("kvmSettings").Elements())
             {
-                maxId = int.Parse(el.Attribute("id").Value);
+                maxId = Math.Max(maxId, int.Parse(el.Attribute("id").Value));
             }
 
             if (IsDigitsOnly(KvmNumber.Text))
@@ -147,7 +148,7 @@ namespace Camera_Control.Output_Devices.KVMs
 
             foreach(String str in splitValues)
             {
-                if (!byte.TryParse(str, out tempForParsing))
+                if (!byte.TryParse(str, NumberStyles.None, CultureInfo.InvariantCulture, out tempForParsing))
                     return false;
             }
 

@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Xml.Linq;
 using System.IO;
+using System.Globalization;
 using NLog;
 using System.Resources;
 using Camera_Control_Common;
@@ -147,7 +148,7 @@ namespace Camera_Control.Output_Devices.KVMs
 
             foreach (String str in splitValues)
             {
-                if (!byte.TryParse(str, out tempForParsing))
+                if (!byte.TryParse(str, NumberStyles.None, CultureInfo.InvariantCulture, out tempForParsing))
                     return false;
             }
 

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
 using System.IO;
+using System.Globalization;
 using Camera_Control_Common;
 using System.Resources;
 
@@ -66,7 +67,7 @@ namespace Camera_Control.Output_Devices.Video_Mixers
                                 {
                                     if (VideoMixerPort.Text != "")
                                     {
-                                        if (IsDigitsOnly(VideoMixerPort.Text) && int.Parse(VideoMixerPort.Text) < 65536)
+                                        if (IsDigitsOnly(VideoMixerPort.Text) && int.TryParse(VideoMixerPort.Text, out int port) && port < 65536)
                                         {
                                             long output;
                                             if (Int64.TryParse(VideoMixerNumber.Text, out output) && Int64.Parse(VideoMixerNumber.Text) > Int64.MinValue && Int64.Parse(VideoMixerNumber.Text) < Int64.MaxValue)
@@ -114,7 +115,7 @@ namespace Camera_Control.Output_Devices.Video_Mixers
                         else
                         {
                             log.Warn("User tried to create a video mixer providing video mixer's number as a string not entirely made of digits.");
-                            MessageBox.Show(resourceManager.GetString("StrVideoMixerNumberNotDigitsTitle"), resourceManager.GetString("StrVideoMixerNumberNotDigitsTitleTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+                            MessageBox.Show(resourceManager.GetString("StrVideoMixerNumberNotDigits"), resourceManager.GetString("StrVideoMixerNumberNotDigitsTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
                         }
                     }
                 }
@@ -133,7 +134,7 @@ namespace Camera_Control.Output_Devices.Video_Mixers
 
             byte tempForParsing;
 
-            return splitValues.All(r => byte.TryParse(r, out tempForParsing));
+            return splitValues.All(r => byte.TryParse(r, NumberStyles.None, CultureInfo.InvariantCulture, out tempForParsing));
         }
         private void ButtonDelete_Click(object sender, RoutedEventArgs e)
         {
