@@ -215,7 +215,7 @@ namespace Camera_Control_Client
             {
                 try
                 {
-                    TcpClient tcpClient = new TcpClient();
+                    using TcpClient tcpClient = new TcpClient();
                     tcpClient.Connect(bqc.IPAddress, 80);
 
                     var url = ("http://" + bqc.IPAddress + "/api/slot/0/io/di");
@@ -443,7 +443,8 @@ namespace Camera_Control_Client
                     request.Headers.Add("Accept", "vdn.dac.v1");
                     request.ContentType = "application/json";
 
-                    var content = new StreamReader(request.GetResponse().GetResponseStream()).ReadToEnd();
+                    using WebResponse response = request.GetResponse();
+                    var content = new StreamReader(response.GetResponseStream()).ReadToEnd();
 
                     var ja = JArray.Parse(JObject.Parse(JObject.Parse(content)["io"].ToString())["di"].ToString());
 
@@ -562,18 +563,21 @@ namespace Camera_Control_Client
                                     {
                                         setToDefault = true;
                                         bool exists = false;
-                                        foreach (AUIPBTMRelation relat in rel)
+                                        lock (rel)
                                         {
-                                            if (relat.BTM.Id == BTM.Id)
+                                            foreach (AUIPBTMRelation relat in rel)
                                             {
-                                                exists = true;
-                                                relat.AUIP = IPAU;
+                                                if (relat.BTM.Id == BTM.Id)
+                                                {
+                                                    exists = true;
+                                                    relat.AUIP = IPAU;
+                                                }
                                             }
-                                        }
 
-                                        if (!exists)
-                                        {
-                                            rel.Add(new AUIPBTMRelation(BTM, IPAU));
+                                            if (!exists)
+                                            {
+                                                rel.Add(new AUIPBTMRelation(BTM, IPAU));
+                                            }
                                         }
 
                                         foreach (XElement port in room.Element("RoomConfiguration").Element("KVMOutputPorts").Elements())
@@ -618,11 +622,14 @@ namespace Camera_Control_Client
                                 {
                                     if (IPAU == "0.0.0.0")
                                     {
-                                        foreach (AUIPBTMRelation relat in rel)
+                                        lock (rel)
                                         {
-                                            if (relat.BTM.Id == BTM.Id)
+                                            foreach (AUIPBTMRelation relat in rel)
                                             {
-                                                IPAU = relat.AUIP;
+                                                if (relat.BTM.Id == BTM.Id)
+                                                {
+                                                    IPAU = relat.AUIP;
+                                                }
                                             }
                                         }
                                     }
@@ -669,11 +676,14 @@ namespace Camera_Control_Client
                                 {
                                     if (IPAU == "0.0.0.0")
                                     {
-                                        foreach (AUIPBTMRelation relat in rel)
+                                        lock (rel)
                                         {
-                                            if (relat.BTM.Id == BTM.Id)
+                                            foreach (AUIPBTMRelation relat in rel)
                                             {
-                                                IPAU = relat.AUIP;
+                                                if (relat.BTM.Id == BTM.Id)
+                                                {
+                                                    IPAU = relat.AUIP;
+                                                }
                                             }
                                         }
                                     }
@@ -956,6 +966,11 @@ namespace Camera_Control_Client
 
                     }
                 }
+                else
+                {
+                    LogToConsole("ERROR", "The core service refused the connection (status " + reply.StatusCode + "): " + reply.Message);
+                    return false;
+                }
 
 
             }
@@ -996,9 +1011,9 @@ namespace Camera_Control_Client
                     new VirtualControlPad48(this, vid.Name, joystick, campad).Show();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                LogToConsole("ERROR", "The virtual device '" + vid.Name + "' could not be opened. The exception was: " + ex.Message);
             }
 
         }
